@@ -1,0 +1,9 @@
+namespace VelneTra.Helpers
+{
+    class FileSystemUtils
+    {
+        public FileSystemUtils()
+        {
+        }
+    }
+}

@@ -1,0 +1,71 @@
+namespace VelneTra.SynchronizationService {
+    /// <summary>
+    /// Generated WCF client. A client whose channel has faulted cannot be reused; create a new
+    /// instance after a communication error.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class SynchronizationServiceClient : System.ServiceModel.ClientBase<VelneTra.SynchronizationService.ISynchronizationService>, VelneTra.SynchronizationService.ISynchronizationService {
+
+        /// <summary>
+        /// Uses the single endpoint configured for this contract in the application configuration.
+        /// </summary>
+        public SynchronizationServiceClient() {
+        }
+
+        public SynchronizationServiceClient(string endpointConfigurationName) : 
+                base(endpointConfigurationName) {
+        }
+
+        /// <summary>
+        /// remoteAddress overrides the address of the named endpoint configuration.
+        /// </summary>
+        public SynchronizationServiceClient(string endpointConfigurationName, string remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+
+        public SynchronizationServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+
+        public SynchronizationServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+
+        /// <summary>
+        /// Each GetTable call forwards to the channel and returns one reference table as an array
+        /// in a single response.
+        /// </summary>
+        public EvidenceTranserObjects.UserDto[] GetTableUser() {
+            return base.Channel.GetTableUser();
+        }
+        
+        public EvidenceTranserObjects.EventDto[] GetTableCalendar() {
+            return base.Channel.GetTableCalendar();
+        }
+
+        public EvidenceTranserObjects.AgeCategoryDto[] GetTableCategory() {
+            return base.Channel.GetTableCategory();
+        }
+        
+        public EvidenceTranserObjects.CalendarCategoryDto[] GetTableCalendarCategory() {
+            return base.Channel.GetTableCalendarCategory();
+        }
+        
+        public EvidenceTranserObjects.WeightCategoryDto[] GetTableWeightCategory() {
+            return base.Channel.GetTableWeightCategory();
+        }
+        
+        public EvidenceTranserObjects.AgeCategoryWeightCategoryDto[] GetTableCategoryWeightCategory() {
+            return base.Channel.GetTableCategoryWeightCategory();
+        }
+        
+        public EvidenceTranserObjects.ClubDto[] GetTableClub() {
+            return base.Channel.GetTableClub();
+        }
+        
+        public EvidenceTranserObjects.LocationDto[] GetTableLocation() {
+            return base.Channel.GetTableLocation();
+        }
+    }
+}

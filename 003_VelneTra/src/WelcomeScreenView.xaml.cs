@@ -1,0 +1,51 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using VelneTra.Context;
+using VelneTra.Facade;
+using VelneTra.Localization;
+using VelneTra.Server;
+using EvidenceTranserObjects;
+using AppContext = VelneTra.Context.AppContext;
+
+namespace VelneTra
+{
+    /// <summary>
+    /// Interaction logic for WelcomeScreenView.xaml
+    /// </summary>
+    public partial class WelcomeScreenView : UserControl , IRefresheable
+    {
+        readonly AppContext appContext = AppContext.GetInstance();
+
+        public WelcomeScreenView()
+        {
+            InitializeComponent();
+
+            // Data is reloaded every time the control is loaded, not only once.
+            Loaded += (s, e) => { LoadData(); };
+        }
+
+        private void LoadData()
+        {
+            ObservableCollection<SynchronizationInfoDto> infos = appContext.EvidenceFacade.GetSynchronizationInfos();
+
+            // When the facade returns null, the label keeps its previous text and the grid is
+            // cleared.
+            if (infos != null)
+            {
+                PART_LastSynchronizationDate.Text = string.Format(AppLocalizationManager.GetString("LastDataSynchronization"),
+                             System.DateTime.Now);
+            }
+
+            PART_History.ItemsSource = infos;
+        }
+
+        /// <summary>
+        /// Reloading is the same as the first load.
+        /// </summary>
+        public void RefreshData()
+        {
+            LoadData();
+        }
+    }
+}
