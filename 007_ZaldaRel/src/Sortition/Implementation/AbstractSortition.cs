@@ -108,9 +108,9 @@ namespace Sortition.Implementation
         {
             get
             {
-                // Status is recomputed on each read. The base status never yields NotStarted, so
-                // without an override only ReadyForRace allows changes.
-                return Status == SortitionStatusEnum.NotStarted || Status == SortitionStatusEnum.ReadyForRace;
+                // Status is recomputed on each read: a draw still missing racers or not yet
+                // raced allows changes.
+                return Status == SortitionStatusEnum.Incomplete || Status == SortitionStatusEnum.ReadyForRace;
             }
         }
 

@@ -45,7 +45,7 @@ namespace ZaldaRel.Sortition.Implementation
 
 			seeded.AddRange(notSeeded);
 
-            racers = seeded;
+            shuffeledRacers = seeded;
 		}
 
         /// <summary>

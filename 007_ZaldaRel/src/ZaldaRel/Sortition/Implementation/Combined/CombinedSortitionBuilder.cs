@@ -65,7 +65,7 @@ namespace ZaldaRel.Sortition.Implementation.Combined
                 var users = shuffeledRacers.Skip(n).Take(item.Value).ToList();
                 CombinedRoundRobinSortition subSortition = factory.CreateCombinedRoundRobinSortition(users, Parameters);
                 subSortition.Name = item.Key;
-                sortition.QualificationSortitions.Add(subSortition.Name, subSortition);
+                sortition.AddQualificationSortition(subSortition);
                 n += item.Value;
             }
 

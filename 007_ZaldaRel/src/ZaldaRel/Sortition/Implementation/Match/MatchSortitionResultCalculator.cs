@@ -22,6 +22,8 @@ namespace ZaldaRel.Sortition.Implementation.Match
             // Only wins decide the order, and equal wins keep their extraction order because
             // OrderByDescending is a stable sort.
             var results = extractedResults.OrderByDescending(rs => rs.Wins).ToList();
+            for (int i = 0; i < results.Count; i++)
+                results[i].Order = i + 1;
             info.Results = results;
             return info;
         }

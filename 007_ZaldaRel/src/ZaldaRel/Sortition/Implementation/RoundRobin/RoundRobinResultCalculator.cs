@@ -105,9 +105,9 @@ namespace ZaldaRel.Sortition.Implementation.RoundRobin
                         orderedResults.Add(itm);
                     }
 
-                    // Tied entries share one place, and the counter then moves past them plus one
-                    // more. For example, two tied at place 3 leave the next entry at place 6.
-                    order = order + rslt.Items.Count + 1;
+                    // Tied entries share one place, and the counter then moves past them. For
+                    // example, two tied at place 3 leave the next entry at place 5.
+                    order = order + rslt.Items.Count;
                 }
             }
 

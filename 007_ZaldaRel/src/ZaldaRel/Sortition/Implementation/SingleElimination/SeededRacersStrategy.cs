@@ -9,7 +9,6 @@ using ZaldaRel.Sortition.Dto;
 using ZaldaRel.Sortition.Exceptions;
 using ZaldaRel.Sortition.Implementation.RoundRobin;
 using ZaldaRel.Sortition.Implementation.SingleElimination.Mappers;
-using ZaldaRel.Sortition.Implementation.SingleElimination.Mappers.Group;
 using ZaldaRel.Sortition.Model;
 
 namespace ZaldaRel.Sortition.Implementation.SingleElimination

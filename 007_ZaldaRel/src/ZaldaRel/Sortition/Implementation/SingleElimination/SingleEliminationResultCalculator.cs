@@ -49,7 +49,7 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination
 					// Bye winners keep their place in ranking but are left out of the output.
 					if (!(n.Racer is NullRacer))
 					{
-						winners.Add(new EvidenceTranserObjects.WinnerOrderDto(order, n.Racer, lastPoints));
+						winners.Add(new EvidenceTranserObjects.WinnerOrderDto(order, n.Racer, n.Points));
 					}
 					lastFights = n.Fights;
 					lastPoints = n.Points;
