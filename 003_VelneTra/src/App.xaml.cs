@@ -2,7 +2,9 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using System.Configuration;
 using VelneTra.Context;
+using VelneTra.Dao;
 using VelneTra.Controls;
 using VelneTra.Helpers;
 using VelneTra.Infrastructure.Caching;
@@ -62,6 +64,8 @@ namespace VelneTra
             AppDomain.CurrentDomain.SetData("DataDirectory", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
 
             logger.Info("Searching the database on the path: " + AppDomain.CurrentDomain.GetData("DataDirectory"));
+            SqlCeHelper.CreateDatabaseIfMissing(ConfigurationManager.ConnectionStrings["LocalDbConnection"].ConnectionString,
+                System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", "VelneTra.sql"));
             logger.Info("Using DB Version: "+AppContext.GetInstance().EvidenceFacade.GetDbVersion());
             // Shift is read only at this moment, so it must be held during startup.
             if (Keyboard.Modifiers == ModifierKeys.Shift)

@@ -77,7 +77,7 @@ namespace VelneTra.Dao
         /// Dokončení synchronizace (update synchronization history)
         /// </summary>
         /// <param name="synchronizationId"></param>
-        public void FinishSynchronization(int synchronizationId, string result, string errorMessage )
+        public void FinishSynchronization(int synchronizationId, string result, string errorMessage = null)
         {
             // Updates the history row opened by PrepareSynchronization, found by
             // synchronizationId, with the end time, the result code and the error message passed

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using Sortition;
 
 namespace VelneTra.Dto

@@ -6,6 +6,7 @@ using VelneTra.Sortition.Model;
 using ZaldaRel.Sortition.Implementation;
 using ZaldaRel.Sortition.Implementation.Combined;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Dto;
 using System.Collections.ObjectModel;
 using Sortition.Dto;

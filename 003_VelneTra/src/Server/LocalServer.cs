@@ -531,7 +531,7 @@ namespace VelneTra.Server
 
                         entity.Id = dr.GetInt32(0);
                         entity.Racers = dr.GetInt32(1);
-                        entity.Description = Dao.SqlHelper.GetString(dr.GetValue(2));
+                        entity.Description = Dao.SqlCeHelper.GetString(dr.GetValue(2));
                         entity.UseCorrectionSortition = dr.GetBoolean(3);
                         entity.PlayingSystemEncoded = dr.GetString(4);
                         entity.SortitionSystemEncoded = dr.GetString(5);
@@ -580,10 +580,10 @@ namespace VelneTra.Server
                         entity.Name = dr.GetString(1);
                         entity.MinRacers = dr.GetInt32(2);
                         entity.MaxRacers = dr.GetInt32(3);
-                        entity.Description = Dao.SqlHelper.GetString(dr.GetValue(4));
+                        entity.Description = Dao.SqlCeHelper.GetString(dr.GetValue(4));
                         // The text in column 5 is turned into the sortition type by FromString, so
                         // a stored value it does not accept fails the whole list.
-                        entity.SortitionType = ZaldaRel.Sortition.Implementation.SortitionConfiguration.FromString(Dao.SqlHelper.GetString(dr.GetValue(5)));
+                        entity.SortitionType = ZaldaRel.Sortition.Implementation.SortitionConfiguration.FromString(Dao.SqlCeHelper.GetString(dr.GetValue(5)));
 
                         names.Add(entity);
                     }

@@ -13,6 +13,7 @@ using Round=VelneTra.Sortition.Model.Round;
 using Sortition;
 using VelneTra.Dto;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using Sortition.Implementation;
 using Sortition.Implementation.SingleElimination;
 using Sortition.Model;
@@ -840,7 +841,7 @@ namespace VelneTra.Server
 				{
 					combinedSortitionSystem.Id = playingSystemId;
 					combinedSortitionSystem.Racers = reader.GetInt32(1);
-					combinedSortitionSystem.Description = SqlHelper.GetString(reader.GetValue(2));
+					combinedSortitionSystem.Description = SqlCeHelper.GetString(reader.GetValue(2));
 					combinedSortitionSystem.UseCorrectionSortition = reader.GetBoolean(3);
 					combinedSortitionSystem.PlayingSystemEncoded = reader.GetString(4);
 					combinedSortitionSystem.SortitionSystemEncoded = reader.GetString(5);
@@ -979,7 +980,7 @@ namespace VelneTra.Server
 						sortition.Closed = reader.GetValue( 9 ) == DBNull.Value ? (DateTime?)null : reader.GetDateTime( 9 );
 						LoadSortitionRounds( sortition );
 
-						if(sortition.SortitionType == SortitionType.CombinedRoundRobin1 || sortition.SortitionType == 
+						if(sortition.SortitionType == SortitionType.CombinedRoundRobin || sortition.SortitionType == 
 							SortitionType.RoundRobin )
 						{
 							combinedSortition.AddQualificationSortition( sortition as CombinedRoundRobinSortition );
@@ -1652,8 +1653,8 @@ namespace VelneTra.Server
 				// Only these types store next and previous fight links, and for them every fight
 				// must be a SingleEliminationFight.
 				Boolean insertSeHierarchy = sortitionType == SortitionType.SingleElimination ||
-				                            sortitionType == SortitionType.SingleEliminationWithCorrection ||
-				                            sortitionType == SortitionType.DoubleElimination ||
+				                            sortitionType == SortitionType.SingleEliminationCorrection ||
+				                            sortitionType == SortitionType.SingleEliminationCorrectionRepassage ||
 				                            sortitionType == SortitionType.CombinedSingleElimination;
 
 				// Fight ids are numbered here, not by the database. Counting starts at the next
@@ -1889,7 +1890,7 @@ namespace VelneTra.Server
 			}
 			else if( sortitionTypeCode == 'M' )
 			{
-				return SortitionType.DropLabelsSingleElimination;
+				return SortitionType.Match;
 			}
 			else
 			{
@@ -1939,8 +1940,8 @@ namespace VelneTra.Server
 
 				SqlCeParameter[] paramArray = new SqlCeParameter[] { sortitionIdParameter, sortitionFightIdParameter, racerIdParameter };
 
-				// Any position other than FirstRacer updates the second racer.
-				String query = racersPosition == FightRacerPosition.FirstRacer ? SqlQueries.UpdateFightRacer1 :
+				// Any position other than Racer1 updates the second racer.
+				String query = racersPosition == FightRacerPosition.Racer1 ? SqlQueries.UpdateFightRacer1 :
 					SqlQueries.UpdateFightRacer2;
 				SqlCeHelper.ExecuteNonQuery( CONNECTION_STRING, CommandType.Text,
 											 query, paramArray );

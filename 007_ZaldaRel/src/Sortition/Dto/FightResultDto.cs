@@ -18,6 +18,11 @@ namespace Sortition.Dto
         Yuko = 10,
         Hantei = 5,
         /// <summary>
+        /// A result whose kind is not known, as read back from the database: the weakest scored
+        /// result.
+        /// </summary>
+        Standard = 1,
+        /// <summary>
         /// Negative, so it never outranks a scored result.
         /// </summary>
         NoneOponent = -1
