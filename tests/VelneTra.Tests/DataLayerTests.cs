@@ -186,18 +186,16 @@ namespace VelneTra.Tests
         [Fact]
         public void ReadFailure_IsWrappedInDataLayerException()
         {
-            var server = LocalServer.GetInstance();
-            var broken = typeof(LocalServer).GetField("CONNECTION_STRING", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            string good = (string)broken.GetValue(server);
-            broken.SetValue(server, "Data Source=" + System.IO.Path.Combine(Database.Folder, "missing", "none.sdf"));
+            SqlCeHelper.ExecuteNonQuery(Database.ConnectionString, CommandType.Text,
+                "INSERT INTO CombinedSortitionSystem VALUES (99, 99, 'broken', 0, 'no rules', 'A/99')");
             try
             {
                 VelneTra.Infrastructure.Caching.ClientCache.Clear();
-                Assert.Throws<DataLayerException>(() => server.GetAgeCategories());
+                Assert.Throws<DataLayerException>(() => Context.EvidenceFacade.GetCombinedSortitionSystems());
             }
             finally
             {
-                broken.SetValue(server, good);
+                SqlCeHelper.ExecuteNonQuery(Database.ConnectionString, CommandType.Text, "DELETE FROM CombinedSortitionSystem WHERE Racers = 99");
             }
         }
     }

@@ -100,7 +100,16 @@ namespace VelneTra.Server
 
 		internal bool TestConnection()
 		{
-            var response = this.getData<string>(restHandler.GetData<string>("TestConnection"));
+            string response;
+            try
+            {
+                response = this.getData<string>(restHandler.GetData<string>("TestConnection"));
+            }
+            catch (RemoteServerException)
+            {
+                // A server that cannot be reached is not running.
+                return false;
+            }
             // Only the exact text "Running" counts as a live server; a null or any other reply
             // gives false.
             return response == "Running";

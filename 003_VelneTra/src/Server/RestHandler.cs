@@ -43,7 +43,16 @@ namespace VelneTra.Server
             WebClient userService = new WebClient();
             // The command is appended with no separator, so the base address must end with "/" for
             // "Events" to form a valid path.
-            byte[] data = userService.DownloadData(baseAddress + command);
+            byte[] data;
+            try
+            {
+                data = userService.DownloadData(baseAddress + command);
+            }
+            catch (WebException ex)
+            {
+                // An unreachable or failing server comes back as the unit's error.
+                return new TransferUnit<T> { Exception = ex };
+            }
             var stream = new MemoryStream(data);
             var formatter = new DataContractJsonSerializer(typeof(TransferUnit<T>));
             var obj = (TransferUnit<T>)formatter.ReadObject(stream);

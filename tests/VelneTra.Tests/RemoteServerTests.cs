@@ -1,0 +1,95 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using EvidenceServer;
+using EvidenceTranserObjects;
+using VelneTra.Exceptions;
+using VelneTra.Server;
+using Xunit;
+
+namespace VelneTra.Tests
+{
+    /// <summary>Base reads from the replacement evidence server, with the settings pointed at it.</summary>
+    public class RemoteServerTests
+    {
+        private static readonly int Port = FreePort();
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        private static RemoteEvidenceServer StartServer()
+        {
+            var data = new EvidenceData();
+            data.Events.Add(new EventDto { Id = 40, Name = "Remote cup", AgeCategories = new System.Collections.Generic.List<AgeCategoryDto>() });
+            data.Users.Add(new UserDto { Id = 41, FirstName = "Eva", LastName = "Nova", DateOfBirth = new DateTime(2011, 5, 6) });
+            data.Users.Add(new UserDto { Id = 42, FirstName = "Eva", LastName = "Nova", DateOfBirth = new DateTime(2012, 5, 6) });
+            string file = Path.Combine(Database.Folder, "remote.json");
+            File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(data));
+            var server = new RemoteEvidenceServer(Port, file);
+            server.Start();
+            return server;
+        }
+
+        /// <summary>Builds the facade anew with AutoCheckRemoteServer true and the host at the replacement.</summary>
+        private static void WithRemoteSettings(Action<EvidenceFacade> test)
+        {
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            var settings = config.AppSettings.Settings;
+            string autoCheck = settings["AutoCheckRemoteServer"].Value, host = settings["RemoteServerHost"].Value;
+            var instance = typeof(EvidenceFacade).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+            Database.Ensure();
+            try
+            {
+                settings["AutoCheckRemoteServer"].Value = "true";
+                settings["RemoteServerHost"].Value = string.Format("http://127.0.0.1:{0}/", Port);
+                config.Save();
+                ConfigurationManager.RefreshSection("appSettings");
+                instance.SetValue(null, null);
+                test(EvidenceFacade.GetInstance());
+            }
+            finally
+            {
+                settings["AutoCheckRemoteServer"].Value = autoCheck;
+                settings["RemoteServerHost"].Value = host;
+                config.Save();
+                ConfigurationManager.RefreshSection("appSettings");
+                instance.SetValue(null, null);
+            }
+        }
+
+        [Fact]
+        public void RunningServer_IsPickedAndAnswersReads()
+        {
+            using (StartServer())
+            {
+                WithRemoteSettings(facade =>
+                {
+                    Assert.Equal("Remote cup", facade.GetEvents().Single().Name);
+                    Assert.Equal(new[] { 42 }, facade.GetUsers("Nov%", "Eva", 2012).Select(u => u.Id));
+                    Assert.Equal(0, facade.GetUser(99).ClubId);
+                });
+            }
+        }
+
+        [Fact]
+        public void StoppedServer_ReadGivesRemoteServerException()
+        {
+            var server = StartServer();
+            WithRemoteSettings(facade =>
+            {
+                server.Dispose();
+                Assert.Throws<RemoteServerException>(() => facade.GetEvents());
+            });
+        }
+    }
+}
