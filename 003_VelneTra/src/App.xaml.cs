@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Configuration;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Dao;
 using VelneTra.Controls;
 using VelneTra.Helpers;
@@ -52,7 +53,7 @@ namespace VelneTra
                 return;
             }
 
-            string cultureName = Properties.Settings.Default.LANGUAGE_CULTURE;
+            string cultureName = VelneTra.Properties.Settings.Default.LANGUAGE_CULTURE;
             AppLocalizationManager.SetCurrentUICulture(cultureName);
 
             ClientCache.ClientCacheEnabled = true;

@@ -4,6 +4,7 @@ using ZaldaRel.Sortition.Model;
 using log4net;
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Controls;
 using VelneTra.Dto;
 using VelneTra.Helpers;
@@ -25,7 +26,6 @@ using Sortition.Implementation.RoundRobin;
 using Sortition.Implementation.SingleElimination;
 using Sortition.Implementation.Combined;
 using Sortition.Implementation.Match;
-using VelneTra.Models.Local;
 using Sortition;
 
 namespace VelneTra
@@ -152,7 +152,7 @@ namespace VelneTra
 
         private void PART_Settings_Click(object sender, RoutedEventArgs e)
         {
-            Settings window = new Settings();
+            PART_AppSettings window = new PART_AppSettings();
             window.Owner = this.MainWindow;
             window.ShowDialog();
         }
@@ -297,11 +297,11 @@ namespace VelneTra
             {
                 // load the sortition
                 AppContext context = AppContext.GetInstance();
-                Sortition.ISortition sortitionEntity = 
+                global::Sortition.ISortition sortitionEntity = 
                     context.EvidenceFacade.GetSortition(context.CurrentEvent.Id,
                     sortition.ParentAgeCategory.Id, sortition.Id);
                 if (sortitionEntity != null)
-                    sortition.Sortition = (Sortition.ISortition) sortitionEntity;
+                    sortition.Sortition = (global::Sortition.ISortition) sortitionEntity;
                 else
                 {
                     var configurations = context.SortitionFactory.GetPossibleSortitions(sortition.LoggedInUsers);
@@ -404,18 +404,18 @@ namespace VelneTra
 
         protected void PART_SortitionContent_ManualResultCorrection(object sender, ManualResultCorrectionArgs e)
         {
-            // While racing, the correction dialog is modal, and results are saved once it closes,
-            // whatever it returned. A finished sortition saves without the dialog. Other statuses
-            // save nothing.
-            if(e.Status == SortitionStatusEnum.Racing)
+            // When the order needs manual correction, the correction dialog is modal, and results
+            // are saved once it closes, whatever it returned. A finished sortition saves without
+            // the dialog. Other statuses save nothing.
+            if(e.Status == SortitionStatusEnum.ManualResultCorrectionNecessary)
             {
-                ManualResultCorrection manualCorrection = new ManualResultCorrection(e.Sortition as Sortition.ISortition);
+                ManualResultCorrection manualCorrection = new ManualResultCorrection(e.Sortition as global::Sortition.ISortition);
                 manualCorrection.Owner = this.MainWindow;
                 bool? result = manualCorrection.ShowDialog();
                 AppContext context = AppContext.GetInstance();
                 context.EvidenceFacade.SaveSortitionResults((ISortition) e.Sortition);
             }
-            else if(e.Status == SortitionStatusEnum.Finished)
+            else if(e.Status == SortitionStatusEnum.Finshed)
             {
                 AppContext context = AppContext.GetInstance();
                 context.EvidenceFacade.SaveSortitionResults((ISortition) e.Sortition);

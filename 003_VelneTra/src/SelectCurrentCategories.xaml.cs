@@ -1,5 +1,6 @@
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Controls;
 using VelneTra.Localization;
 using VelneTra.Infrastructure;

@@ -99,7 +99,7 @@ namespace VelneTra
         /// </summary>
         private void PART_Settings_Click(object sender, RoutedEventArgs e)
         {
-            var configForm = new Settings();
+            var configForm = new Controls.PART_AppSettings();
             // Owning the dialog keeps it above the main window. ShowDialog blocks until the dialog
             // closes.
             configForm.Owner = MainWindow;

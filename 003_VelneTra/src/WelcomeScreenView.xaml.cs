@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using VelneTra.Context;
-using VelneTra.Facade;
 using VelneTra.Localization;
 using VelneTra.Server;
 using EvidenceTranserObjects;

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Controls;
 using VelneTra.Dto;
 using VelneTra.Helpers;
@@ -101,6 +102,7 @@ namespace VelneTra
 			PART_NoRepassage.Click += PART_RepassageOption_Click;
 			PART_FullRepassage.Click += PART_RepassageOption_Click;
 			PART_SimpleRepassage.Click += PART_RepassageOption_Click;
+			PART_Create.Click += PART_Create_Click;
 			PART_Delete.Click += PART_Delete_Click;
 
 
@@ -290,13 +292,13 @@ namespace VelneTra
             // The repassage type is passed only for Spider draws. EXTERNAL_ID is always passed and
             // picks the combined variant.
             IDictionary<String, Object> parameters = new Dictionary<String, Object>(0);
-			if (sortitionConfiguration.SortitionType == Sortition.Model.SortitionType.Spider)
+			if (sortitionConfiguration.SortitionType == Sortition.Model.SortitionType.SingleElimination)
 			{
-				SingleEliminationRepasage repassageType = SingleEliminationRepasage.NoRepassage;
+				SingleEliminationRepasage repassageType = SingleEliminationRepasage.NoRepasage;
 				if (PART_SimpleRepassage.IsChecked.HasValue && PART_SimpleRepassage.IsChecked.Value){
-					repassageType = SingleEliminationRepasage.SimpleRepassage;
+					repassageType = SingleEliminationRepasage.Repasage;
 				}else if (PART_FullRepassage.IsChecked.HasValue && PART_FullRepassage.IsChecked.Value){
-					repassageType = SingleEliminationRepasage.SimpleRepassage;
+					repassageType = SingleEliminationRepasage.Repasage;
 				}
 
 				parameters.Add("PARAMETER_REPASSAGE_TYPE", repassageType);
@@ -333,7 +335,7 @@ namespace VelneTra
 			{
 				// ChangesAllowed on the draw alone decides between an editable and a read-only
 				// view.
-				EditMode mode = sortitionInfo.Sortition.ChangesAllowed ? EditMode.EDIT : EditMode.READONLY;
+				EditMode mode = sortitionInfo.Sortition.ChangesAllowed ? EditMode.Sortition : EditMode.ReadOnly;
 
 				if (sortitionInfo.Sortition is RoundRobinSortition)
 				{

@@ -6,13 +6,12 @@ using System.Windows.Input;
 using log4net;
 using log4net.Config;
 using VelneTra.Context;
-using VelneTra.Validation;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Models;
 using VelneTra.Localization;
 using VelneTra.Controls;
 using VelneTra.Infrastructure.Caching;
 using VelneTra.Helpers;
-using VelneTra.Database;
 using System.ServiceModel;
 using VelneTra.SynchronizationService;
 

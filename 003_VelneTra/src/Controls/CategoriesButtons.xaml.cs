@@ -115,19 +115,19 @@ namespace VelneTra.Controls
                     // Finished is light green, open for changes is transparent, and locked is
                     // light coral. This rule must stay identical to the one in
                     // ChangeButtonBySortition.
-                    btn.Background = wc.Sortition.Status == SortitionStatusEnum.Finished ? Brushes.LightGreen : wc.Sortition.ChangesAllowed ? Brushes.Transparent : Brushes.LightCoral;
+                    btn.Background = wc.Sortition.Status == SortitionStatusEnum.Finshed ? Brushes.LightGreen : wc.Sortition.ChangesAllowed ? Brushes.Transparent : Brushes.LightCoral;
                     // Gold overrides the other colours when qualification is done but the final is
                     // not.
                     if (wc.Sortition is CombinedSortition)
                     {
-                        if (((CombinedSortition)wc.Sortition).QualificationFinished && ((CombinedSortition)wc.Sortition).FinalSortition.Status != SortitionStatusEnum.Finished)
+                        if (((CombinedSortition)wc.Sortition).QualificationFinished && ((CombinedSortition)wc.Sortition).FinalSortition.Status != SortitionStatusEnum.Finshed)
                             btn.Background = Brushes.Gold;
                     }
 
                     // The Regular, Altai and CompFed types get no tooltip at construction. After
                     // any change event, ChangeButtonBySortition sets a tooltip for every type.
                     if (wc.Sortition.SortitionType != VelneTra.Sortition.Model.SortitionType.Regular && wc.Sortition.SortitionType != VelneTra.Sortition.Model.SortitionType.Altai && wc.Sortition.SortitionType != VelneTra.Sortition.Model.SortitionType.CompFed)
-                        btn.ToolTip = wc.Sortition.Status == SortitionStatusEnum.Finished ? Localization.AppLocalizationManager.GetString("Finished") : string.Format(Localization.AppLocalizationManager.GetString("RemainsMatches"), wc.Sortition.Fights.Count(f => !f.Finished));
+                        btn.ToolTip = wc.Sortition.Status == SortitionStatusEnum.Finshed ? Localization.AppLocalizationManager.GetString("Finished") : string.Format(Localization.AppLocalizationManager.GetString("RemainsMatches"), wc.Sortition.Fights.Count(f => !f.Finished));
 
                     btn.Click += btn_Clicked;
                     gridButtons.Children.Add(btn);
@@ -201,11 +201,11 @@ namespace VelneTra.Controls
                 // repaints that parent button too.
                 if (wc.Sortition.Id == so.Id || wc.Sortition.Id == so.ParentSortitionId)
                 {
-                    btn.Background = wc.Sortition.Status == SortitionStatusEnum.Finished ? Brushes.LightGreen : wc.Sortition.ChangesAllowed ? Brushes.Transparent : Brushes.LightCoral;
+                    btn.Background = wc.Sortition.Status == SortitionStatusEnum.Finshed ? Brushes.LightGreen : wc.Sortition.ChangesAllowed ? Brushes.Transparent : Brushes.LightCoral;
                     
                     if (wc.Sortition is CombinedSortition)
                     {
-                        if (((CombinedSortition)wc.Sortition).QualificationFinished && ((CombinedSortition)wc.Sortition).FinalSortition.Status != SortitionStatusEnum.Finished)
+                        if (((CombinedSortition)wc.Sortition).QualificationFinished && ((CombinedSortition)wc.Sortition).FinalSortition.Status != SortitionStatusEnum.Finshed)
                             btn.Background = Brushes.Gold;
 
                         // For a combined sortition, remaining bouts are summed over every
@@ -218,10 +218,10 @@ namespace VelneTra.Controls
                         }
                         remains += ((AbstractSortition) ((CombinedSortition) wc.Sortition).FinalSortition).Fights.Count(f => !f.Finished);
 
-                        btn.ToolTip = wc.Sortition.Status == SortitionStatusEnum.Finished ? Localization.AppLocalizationManager.GetString("Finished") : string.Format(Localization.AppLocalizationManager.GetString("RemainsMatches"), remains);
+                        btn.ToolTip = wc.Sortition.Status == SortitionStatusEnum.Finshed ? Localization.AppLocalizationManager.GetString("Finished") : string.Format(Localization.AppLocalizationManager.GetString("RemainsMatches"), remains);
                     }
                     else
-                        btn.ToolTip = wc.Sortition.Status == SortitionStatusEnum.Finished ? Localization.AppLocalizationManager.GetString("Finished") : string.Format(Localization.AppLocalizationManager.GetString("RemainsMatches"), wc.Sortition.Fights.Count(f => !f.Finished));
+                        btn.ToolTip = wc.Sortition.Status == SortitionStatusEnum.Finshed ? Localization.AppLocalizationManager.GetString("Finished") : string.Format(Localization.AppLocalizationManager.GetString("RemainsMatches"), wc.Sortition.Fights.Count(f => !f.Finished));
                 }
             }            
         }

@@ -12,11 +12,9 @@ using Sortition;
 using ZaldaRel.Sortition.Events;
 using ZaldaRel.Sortition.Model;
 using VelneTra.Helpers;
-using VelneTra.CoronaExtension;
 using VelneTra.Sortition.Model;
 using Sortition.Dto;
 using VelneTra.Localization;
-using ZaldaRel.Sortition.Model.Dto;
 using Sortition.Model;
 
 namespace VelneTra.Controls
@@ -298,9 +296,9 @@ namespace VelneTra.Controls
                 setResult.Margin = new Thickness(4);
                 setResult.Background = Brushes.PowderBlue;
                 setResult.Width = 120;
-                // The Set Result button is shown only in Finale status. It sits in the order
+                // The Set Result button is shown only once the draw is finished. It sits in the order
                 // column, in row 0.
-                setResult.Visibility = this.Sortition.Status == SortitionStatusEnum.Finale ? Visibility.Visible : Visibility.Collapsed;
+                setResult.Visibility = this.Sortition.Status == SortitionStatusEnum.Finshed ? Visibility.Visible : Visibility.Collapsed;
                 setResult.Click += ClosedButton_Click;
                 gridDrawing.Children.Add(setResult);
                 Grid.SetColumn(setResult, countGrid + 1);
@@ -334,7 +332,7 @@ namespace VelneTra.Controls
         {
             if (dragdrop)
             {
-                RacerDragDropLabel drl = new RacerDragDropLabel(content, null, new LabelUserFightTag(null,racer,this), 1, fontsize);
+                RacerDragDropLabel drl = new RacerDragDropLabel(content, null, new LabelUserFightTag(null,racer,this), 1, fontsize, false);
                 gridDrawing.Children.Add(drl);
                 Grid.SetColumn(drl, gridColumn);
                 Grid.SetRow(drl, gridRow);
@@ -560,7 +558,7 @@ namespace VelneTra.Controls
         protected void Sortition_SortitionChanged(object source, EventArgs args)
         {
             this.Refresh();
-            if( this.Sortition.Status == SortitionStatusEnum.Finale && setResult != null)
+            if( this.Sortition.Status == SortitionStatusEnum.Finshed && setResult != null)
                 setResult.Visibility=  System.Windows.Visibility.Visible;
         }
 
@@ -723,7 +721,7 @@ namespace VelneTra.Controls
             // fight.FightResult.
             fight.FightResult = result;
 
-            if (e.FightLoserResultType.HasValue && e.FightLoserResultType.Value == ResultEnum.HansokumakeMultiple)
+            if (e.FightLoserResultType.HasValue && e.FightLoserResultType.Value == FightLoserResultType.HansokuMakePrime)
             {
                 SortitionResultHelper.SetHansokuMakePrimeToNextFight(Sortition, result.Loser.Id);
             }
@@ -787,7 +785,7 @@ namespace VelneTra.Controls
                 // Only drag-and-drop name labels carry a LabelUserFightTag. In other modes the tag
                 // is null and the row is skipped.
                 LabelUserFightTag tag = (LabelUserFightTag)label.Tag;
-                if (tag != null && tag.ChangeType != RacerChangeTypeEnum.Unknown)
+                if (tag != null && tag.ChangeType != SortitionRacerChangeType.None)
                 {
                     label.Content = string.Format("{0} {1}", tag.Racer.LastName, tag.Racer.FirstName);
                     listClubs[index].Content = tag.Racer.Club;
@@ -891,7 +889,7 @@ namespace VelneTra.Controls
                 // Hidden, unlike Collapsed, keeps the button's space in the layout.
                 setResult.Visibility = System.Windows.Visibility.Hidden;
                 this.DisableResult();
-                SortitionClosed(this, new ManualResultCorrectionArgs(Sortition, SortitionStatusEnum.Finale));
+                SortitionClosed(this, new ManualResultCorrectionArgs(Sortition, SortitionStatusEnum.Finshed));
             }
         }
     }

@@ -1,7 +1,7 @@
 namespace VelneTra.Controls {
-using VelneTra.Helpers;using Sortition;
-using Sortition.Dto;
-using Sortition.Model;
+using VelneTra.Helpers;using global::Sortition;
+using global::Sortition.Dto;
+using global::Sortition.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,6 +4,7 @@ namespace VelneTra.Controls
     using System.Collections.Generic;
     using System.Windows.Controls;
     using VelneTra.Context;
+    using AppContext = VelneTra.Context.AppContext;
     using VelneTra.Localization;
 
     using EvidenceTranserObjects;

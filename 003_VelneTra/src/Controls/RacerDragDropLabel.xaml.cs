@@ -11,6 +11,7 @@ using Sortition.Dto;
 using EvidenceTranserObjects;
 using VelneTra.Helpers;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Controls;
 
 namespace VelneTra.Controls
@@ -145,7 +146,7 @@ namespace VelneTra.Controls
                 if (target.Tag != null)
                     return;
 
-                targetItem.ItemType = SortitionDrawingItemType.DropedRacers;
+                targetItem.ItemType = SortitionDrawingItemType.DropLabel;
                 // Only the last character of the name is taken as the drop-list index.
                 // "labeldrop4" gives 4, but "labeldrop12" gives 2. A name that does not end in a
                 // digit makes Int32.Parse throw.
@@ -172,7 +173,7 @@ namespace VelneTra.Controls
             // ------------------------------------------   presun závodníka (prohození jmen) ---------------------
             else
             {
-                targetItem.ItemType = SortitionDrawingItemType.Standard;
+                targetItem.ItemType = SortitionDrawingItemType.Fight;
 
                 LabelUserFightTag dragTag = (LabelUserFightTag)drag.Tag;
                 // The standard branch needs both labels to carry a LabelUserFightTag, because
@@ -203,12 +204,12 @@ namespace VelneTra.Controls
             // z odstraněných labelů - ( zamezí přesun nezobrazeného již na již ) bez umístění
             if (drag.Name.StartsWith("labeldrop") == true)
             {
-                ((LabelUserFightTag)drag.Tag).ChangeType = (((LabelUserFightTag)drag.Tag).Racer.Id == -1) ? SortitionRacerChangeType.DeleteNoSlot : SortitionRacerChangeType.DeleteNotContains;
+                ((LabelUserFightTag)drag.Tag).ChangeType = (((LabelUserFightTag)drag.Tag).Racer.Id == -1) ? SortitionRacerChangeType.Delete : SortitionRacerChangeType.Delete;
 
                 // závodník z tabulky nezobrazených
                 ((LabelUserFightTag)target.Tag).ChangeType = SortitionRacerChangeType.MoveFromDrop;
 
-                sourceItem.ItemType = SortitionDrawingItemType.DropedRacers;
+                sourceItem.ItemType = SortitionDrawingItemType.DropLabel;
                 sourceItem.DropLabel = new DropLabelInfo(Int32.Parse(drag.Name.Substring(drag.Name.Length - 1)));
 
                 if ((drag.Tag != null) && (((LabelUserFightTag)drag.Tag).Racer != null) && (((LabelUserFightTag)drag.Tag).Racer.Id != -1))
@@ -223,13 +224,13 @@ namespace VelneTra.Controls
             }
             else
             {
-                sourceItem.ItemType = SortitionDrawingItemType.Standard;
+                sourceItem.ItemType = SortitionDrawingItemType.Fight;
 
                 if (((LabelUserFightTag)drag.Tag).Item != null)
                 {
                     // The drag item is updated with true only when the target slot has no Item.
                     bool itemInv = ((LabelUserFightTag)target.Tag).Item == null;
-                    Item dragItem = ((LabelUserFightTag)drag.Tag).Item;
+                    ISortitionControl dragItem = ((LabelUserFightTag)drag.Tag).Item;
                     dragItem.UpdateItem(itemInv);
                 }
             }

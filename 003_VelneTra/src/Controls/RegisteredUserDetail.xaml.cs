@@ -1,5 +1,6 @@
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Helpers;
 using VelneTra.Localization;
 using log4net;
@@ -17,11 +18,6 @@ using System.Windows.Threading;
 
 namespace VelneTra.Controls
 {
-    /// <summary>
-    /// Raised when Return is pressed in the weight box after a "^" has been typed.
-    /// </summary>
-    public delegate void OnQrCommandRegisterUserDelegate();
-
     public partial class RegisteredUserDetail : UserControl
     {
         private static ILog logger = LogManager.GetLogger("RegisteredUserDetail");
@@ -549,7 +545,7 @@ namespace VelneTra.Controls
                 isQrRegisterRequest = true;
             }
             else
-                e.Handled = !Utils.AreAllValidNumericChars(e.Text);
+                e.Handled = !Helpers.Utils.AreAllValidNumericChars(e.Text);
             base.OnPreviewTextInput(e);
         }
 

@@ -1,6 +1,6 @@
 using EvidenceTranserObjects;
 using VelneTra.Context;
-using VelneTra.ServiceInterface;
+using AppContext = VelneTra.Context.AppContext;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 namespace VelneTra.Controls {
-using VelneTra.Helpers;using Sortition.Dto;
+using VelneTra.Helpers;using global::Sortition.Dto;
 using System;
 using System.ComponentModel;
 using System.Reflection;

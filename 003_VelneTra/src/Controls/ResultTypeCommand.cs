@@ -1,6 +1,6 @@
 namespace VelneTra.Controls {
-using VelneTra.Helpers;using Sortition;
-using Sortition.Dto;
+using VelneTra.Helpers;using global::Sortition;
+using global::Sortition.Dto;
 using System;
 using System.ComponentModel;
 using System.Reflection;

@@ -1,17 +1,10 @@
-using VelneTra.Comparers;
 using VelneTra.Context;
-using VelneTra.Controls.ContextMenuItems;
-using VelneTra.DataAccess;
 using VelneTra.Helpers;
-using VelneTra.Infrastructure.Logging;
 using VelneTra.Localization;
 using VelneTra.Models;
-using VelneTra.Tournaments;
-using KModels.Models;
 using ZaldaRel.Sortition.Model;
 using Sortition;
 using Sortition.Model;
-using Sortition.OutputFormats;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,9 +15,6 @@ using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using CsvHelper;
-using VelneTra.Sites;
-using ZaldaRel.Sortition.SortitionManager;
-using VelneTra.ImportExport;
 using Sortition.Implementation.SingleElimination;
 
 namespace VelneTra.Controls

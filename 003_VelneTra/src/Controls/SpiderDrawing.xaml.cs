@@ -218,7 +218,7 @@ namespace VelneTra.Controls
                 {
                     if (!Correction) i = j;
 
-                    Sortition.Model.Fight res = null;
+                    global::Sortition.Model.Fight res = null;
 
                     // A missing round or fight list yields no fight; the blank Fight below still
                     // gives every slot an item.
@@ -231,7 +231,7 @@ namespace VelneTra.Controls
                     { }
 
                     if (res == null)
-                        res = new Sortition.Model.Fight();
+                        res = new global::Sortition.Model.Fight();
 
                     // From the second column on in Sortition mode, columns narrow to 75, while the
                     // first keeps 300 for racer names.
@@ -321,13 +321,13 @@ namespace VelneTra.Controls
                         // through to the add below. This needs at least two entries in prev.
                         if (roundindex == stopRound)
                         {
-                            spiderDrawingItem = new SpiderDrawingItem(ref this.canvasSpider, xStart, xStart + wPos1, prev[0], prev[0], new Sortition.Model.Fight(), 0, true, false, this.EditMode, roundindex - 1, false, this.Sortition); // Musim takto zistit suradnice pre bronzovy spiderdrawingitem
+                            spiderDrawingItem = new SpiderDrawingItem(ref this.canvasSpider, xStart, xStart + wPos1, prev[0], prev[0], new global::Sortition.Model.Fight(), 0, true, false, this.EditMode, roundindex - 1, false, this.Sortition); // Musim takto zistit suradnice pre bronzovy spiderdrawingitem
                             spiderDrawingItem.FightResultChanged += new EventHandler<FightResultEventArgs>(spiderDrawingItem_FightResultChanged);
                             spiderDrawingItem.SortitionRacerChanged += new EventHandler<RacerPositionChangedEventArgs>(spiderDrawingItem_SortitionRacerChanged);
                             roundItems.Add(spiderDrawingItem);
 
                             spiderDrawingItem = new SpiderDrawingItem(
-                                ref this.canvasSpider, xStart, xStart + wPos1, prev[1], prev[1], new Sortition.Model.Fight(), 0, true, false, this.EditMode, roundindex - 1, false, this.Sortition); // Musim takto zistit suradnice pre bronzovy spiderdrawingitem
+                                ref this.canvasSpider, xStart, xStart + wPos1, prev[1], prev[1], new global::Sortition.Model.Fight(), 0, true, false, this.EditMode, roundindex - 1, false, this.Sortition); // Musim takto zistit suradnice pre bronzovy spiderdrawingitem
                             y += currentgap;
                         }
                     }
@@ -390,7 +390,7 @@ namespace VelneTra.Controls
                 else {
                     SpiderDrawingItem final =
                         new SpiderDrawingItem(ref this.canvasSpider, xStart, xStart + wPos1, prev[0], prev[0],
-                            new Sortition.Model.Fight(), ++nextFightNumber, true, false, this.EditMode, roundindex - 1, false, this.Sortition);
+                            new global::Sortition.Model.Fight(), ++nextFightNumber, true, false, this.EditMode, roundindex - 1, false, this.Sortition);
 
                     List<SpiderDrawingItem> li = new List<SpiderDrawingItem>();
 

@@ -65,7 +65,7 @@ namespace VelneTra.Controls
         /// <value>
         /// The sortition.
         /// </value>
-        public Sortition.ISortition Sortition { get; set; }
+        public global::Sortition.ISortition Sortition { get; set; }
 
         /// <summary>
         /// Occurs when [fight result changed].
@@ -210,7 +210,7 @@ namespace VelneTra.Controls
         /// <param name="sortition">The sortition.</param>
         public SpiderDrawingItem(ref Canvas canvas, double x1, double x2, double y1,
                                  double y2, Fight fight, int fightOrder, bool end, bool canDragAndDrop, EditMode mode, int deep, bool repasage,
-                                 Sortition.ISortition sortition)
+                                 global::Sortition.ISortition sortition)
         {
             // Lines and labels go onto this canvas, not into the control's own content.
             canvasSpider = canvas;

@@ -7,19 +7,12 @@ namespace VelneTra.ExportServiceReference {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class ExportResultsServiceClient : System.ServiceModel.ClientBase<VelneTra.ExportServiceReference.IExportResultsService>, VelneTra.ExportServiceReference.IExportResultsService {
         
-        public ExportResultsServiceClient() {
-        }
-        
-        public ExportResultsServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public ExportResultsServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public ExportResultsServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+        /// <summary>
+        /// Uses the address in app setting ExportResultsServiceAddress.
+        /// </summary>
+        public ExportResultsServiceClient() : 
+                base(new System.ServiceModel.BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue },
+                     new System.ServiceModel.EndpointAddress(System.Configuration.ConfigurationManager.AppSettings["ExportResultsServiceAddress"])) {
         }
         
         public ExportResultsServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Exceptions;
 using VelneTra.Server;
 

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Xps.Packaging;
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using Microsoft.Office.Interop.Word;
 using iTextSharp.text;
 using iTextSharp.text.pdf;

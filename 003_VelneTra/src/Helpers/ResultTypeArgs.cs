@@ -2,7 +2,7 @@ namespace VelneTra.Helpers
 {
     using System;
 
-    using Sortition.Dto;
+    using global::Sortition.Dto;
 
     /// <summary>
     /// Carries the chosen fight result type and loser result type; either may be null.

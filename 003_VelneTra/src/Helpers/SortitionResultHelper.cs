@@ -3,10 +3,7 @@ using EvidenceTranserObjects;
 using Sortition;
 using Sortition.Dto;
 using Sortition.Implementation;
-using Sortition.Implementation.DirectElimination;
-using Sortition.Implementation.RepassageSortition;
 using Sortition.Implementation.SingleElimination;
-using Sortition.Implementation.Swedish;
 using Sortition.Model;
 
 namespace VelneTra.Helpers

@@ -1,20 +1,16 @@
 using System.Collections.Generic;
 using EvidenceTranserObjects;
 using VelneTra.Context;
-using VelneTra.Controls.Windows;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Dto;
 using VelneTra.Exceptions;
 using VelneTra.Helpers;
 using VelneTra.Localization;
 using VelneTra.Sortition;
-using VelneTra.Utils;
 using Sortition;
 using Sortition.Dto;
 using Sortition.Implementation;
-using Sortition.Implementation.DirectElimination;
-using Sortition.Implementation.RepassageSortition;
 using Sortition.Implementation.SingleElimination;
-using Sortition.Implementation.Swedish;
 
 namespace VelneTra.Models
 {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Dto;
 using VelneTra.Sortition;
 

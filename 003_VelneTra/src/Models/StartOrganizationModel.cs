@@ -1,6 +1,7 @@
 using System.Linq;
 using EvidenceTranserObjects;
 using VelneTra.Context;
+using AppContext = VelneTra.Context.AppContext;
 using VelneTra.Dto;
 using System.Collections.ObjectModel;
 using System.Windows.Input;

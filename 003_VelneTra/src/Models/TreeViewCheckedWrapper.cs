@@ -54,16 +54,16 @@ namespace VelneTra.Models
                     // Any other status adds no suffix to the caption.
                     switch (info.Sortition.Status)
                     {
-                        case ZaldaRel.Sortition.Model.SortitionStatusEnum.Closed:
+                        case ZaldaRel.Sortition.Model.SortitionStatusEnum.Finshed:
                             status = " (Dokončeno)";
                             break;
-                        case ZaldaRel.Sortition.Model.SortitionStatusEnum.InProgress:
+                        case ZaldaRel.Sortition.Model.SortitionStatusEnum.Running:
                             status = " (Probíhá)";
                             break;
                         case ZaldaRel.Sortition.Model.SortitionStatusEnum.Incomplete:
                             status = " (Nekompletní)";
                             break;
-                        case ZaldaRel.Sortition.Model.SortitionStatusEnum.Ready:
+                        case ZaldaRel.Sortition.Model.SortitionStatusEnum.ReadyForRace:
                             status = " (Připraveno na závody)";
                             break;
                     }

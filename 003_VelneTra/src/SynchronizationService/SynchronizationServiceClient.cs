@@ -8,24 +8,11 @@ namespace VelneTra.SynchronizationService {
     public class SynchronizationServiceClient : System.ServiceModel.ClientBase<VelneTra.SynchronizationService.ISynchronizationService>, VelneTra.SynchronizationService.ISynchronizationService {
 
         /// <summary>
-        /// Uses the single endpoint configured for this contract in the application configuration.
+        /// Uses the address in app setting SynchronizationServiceAddress.
         /// </summary>
-        public SynchronizationServiceClient() {
-        }
-
-        public SynchronizationServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-
-        /// <summary>
-        /// remoteAddress overrides the address of the named endpoint configuration.
-        /// </summary>
-        public SynchronizationServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-
-        public SynchronizationServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+        public SynchronizationServiceClient() : 
+                base(new System.ServiceModel.BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue },
+                     new System.ServiceModel.EndpointAddress(System.Configuration.ConfigurationManager.AppSettings["SynchronizationServiceAddress"])) {
         }
 
         public SynchronizationServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 

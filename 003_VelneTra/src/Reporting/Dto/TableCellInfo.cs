@@ -13,7 +13,7 @@ namespace VelneTra.Reporting.Dto
         /// </summary>
         public int? VerticalAlignment { get; set; }
         public int? HorizontalAlignment { get; set; }
-        public iTextSharp.text.Color BackgroundColor { get; set; }
+        public iTextSharp.text.BaseColor BackgroundColor { get; set; }
         public int? Border { get; set; }
         public iTextSharp.text.Font Font { get; set; }
 

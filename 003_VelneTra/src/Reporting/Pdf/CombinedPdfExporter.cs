@@ -10,7 +10,6 @@ using VelneTra.Localization;
 using VelneTra.Reporting.Dto;
 using ZaldaRel.Sortition.Implementation.Combined;
 using Org.BouncyCastle.Security;
-using ZaldaRel.Sortition.Implementation.Dto;
 using Sortition.Implementation.RoundRobin;
 using Sortition.Implementation.Combined;
 using VelneTra.Properties;

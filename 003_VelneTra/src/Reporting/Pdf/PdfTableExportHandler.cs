@@ -174,7 +174,7 @@ namespace VelneTra.Reporting.Pdf
                         cell = new PdfPCell(CreateRowspanTable(new List<TableCellInfo> {col41}, 1, 6, 0));
                         cell.HorizontalAlignment = PdfPCell.ALIGN_CENTER;
                         cell.Border = PdfPCell.NO_BORDER;
-                       cell.BackgroundColor = Color.LIGHT_GRAY;
+                       cell.BackgroundColor = BaseColor.LightGray;
                         table.AddCell(cell);
                        
                     }

@@ -44,6 +44,15 @@ namespace VelneTra.Sortition.Model
         [Description("")]
         CombinedRoundRobin = 7,
         [Description("")]
-        CombinedSingleElimination = 8
+        CombinedSingleElimination = 8,
+        /// <summary>
+        /// Draw systems of other federations; the program's drawing screens give them no tooltip.
+        /// </summary>
+        [Description("")]
+        Regular = 9,
+        [Description("")]
+        Altai = 10,
+        [Description("")]
+        CompFed = 11
     }
 }
