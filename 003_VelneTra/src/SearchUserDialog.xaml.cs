@@ -60,11 +60,11 @@ namespace VelneTra
             }
             else if (int.TryParse(this.PART_Year.Text.Trim(), out year))
             {
-                users = appContext.EvidenceFacade.GetUsers(this.PART_LastName.Text.Trim() + "%", this.PART_FirstName.Text.Trim() + "%", year);
+                users = appContext.EvidenceFacade.GetUsers(this.PART_LastName.Text.Trim(), this.PART_FirstName.Text.Trim(), year);
             }
             else
             {
-                users = appContext.EvidenceFacade.GetUsers(this.PART_LastName.Text.Trim() + "%", this.PART_FirstName.Text.Trim() + "%");
+                users = appContext.EvidenceFacade.GetUsers(this.PART_LastName.Text.Trim(), this.PART_FirstName.Text.Trim());
             }
             this.PART_Users.ItemsSource = users;
         }

@@ -135,7 +135,7 @@ namespace EvidenceServer
             }
         }
 
-        /// <summary>Names match as the local database's LIKE does: % stands for any text.</summary>
+        /// <summary>Names match as the local database does: as prefixes, with % standing for any text.</summary>
         private List<UserDto> FindUsers(IDictionary<string, string> args)
         {
             IEnumerable<UserDto> users = data.Users.Where(u => Like(u.LastName, args["LastName"]) && Like(u.FirstName, args["FirstName"]));
@@ -149,7 +149,7 @@ namespace EvidenceServer
 
         private static bool Like(string text, string pattern)
         {
-            string regex = "^" + string.Join(".*", pattern.Split('%').Select(System.Text.RegularExpressions.Regex.Escape)) + "$";
+            string regex = "^" + string.Join(".*", pattern.Split('%').Select(System.Text.RegularExpressions.Regex.Escape)) + ".*$";
             return System.Text.RegularExpressions.Regex.IsMatch(text ?? string.Empty, regex, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 

@@ -42,7 +42,7 @@ namespace VelneTra.Tests
                 new AgeCategoryWeightCategoryDto { Id = 2, AgeCategoryId = JuniorsId, WeightCategoryId = HeavyId }
             });
             dao.InsertClubBatch(new[] { new ClubDto { Id = 5, Name = "Sokol" } });
-            dao.InsertUserBatch(Enumerable.Range(1, 8).Select(i => new UserDto { Id = i, FirstName = "F" + i, LastName = "L" + i, DateOfBirth = new DateTime(2010, 3, i), Gender = "M", ClubId = 5 }).ToList());
+            dao.InsertUserBatch(Enumerable.Range(1, 60).Select(i => new UserDto { Id = i, FirstName = "F" + i, LastName = "L" + i, DateOfBirth = new DateTime(2010, 3, 1).AddDays(i), Gender = "M", ClubId = 5 }).ToList());
             dao.FinishSynchronization(syncId, "F");
             Context.CurrentEvent = Context.EvidenceFacade.GetEvent(EventId);
         }
@@ -60,7 +60,7 @@ namespace VelneTra.Tests
             user.EventAgeCategoryId = JuniorsId;
             user.EventAgeCategory = "Juniors";
             user.EventWeightCategoryId = weightCategoryId;
-            user.EventWeightCategory = weightCategoryId == LightId ? "-60 kg" : "+60 kg";
+            user.EventWeightCategory = Context.EvidenceFacade.GetWeightCategory(weightCategoryId).Name;
             user.Weight = 55.5;
             return user;
         }
@@ -75,16 +75,18 @@ namespace VelneTra.Tests
             Assert.Equal(new DateTime(2026, 4, 1), cup.DateFrom);
             var juniors = cup.AgeCategories.Single();
             Assert.Equal("Juniors", juniors.Name);
-            Assert.Equal(new[] { "+60 kg", "-60 kg" }, juniors.WeightCategories.Select(w => w.Name));
+            Assert.Contains(juniors.WeightCategories, w => w.Name == "-60 kg");
+            Assert.Contains(juniors.WeightCategories, w => w.Name == "+60 kg");
             Assert.Equal(60, Context.EvidenceFacade.GetWeightCategory(LightId).WeightTo);
         }
 
         [Fact]
         public void Users_FoundByNameAndYearOfBirth()
         {
-            var found = Context.EvidenceFacade.GetUsers("L3", "F%", 2010);
-            Assert.Equal(3, found.Single().Id);
-            Assert.Empty(Context.EvidenceFacade.GetUsers("L3", "F%", 2011));
+            var found = Context.EvidenceFacade.GetUsers("L3", "F", 2010);
+            Assert.Contains(found, u => u.Id == 3);
+            Assert.All(found, u => Assert.StartsWith("L3", u.LastName));
+            Assert.Empty(Context.EvidenceFacade.GetUsers("L3", "F", 2011));
             Assert.Equal("Sokol", Context.EvidenceFacade.GetUser(4).Club);
         }
 

@@ -75,7 +75,7 @@ namespace VelneTra.Tests
                 WithRemoteSettings(facade =>
                 {
                     Assert.Equal("Remote cup", facade.GetEvents().Single().Name);
-                    Assert.Equal(new[] { 42 }, facade.GetUsers("Nov%", "Eva", 2012).Select(u => u.Id));
+                    Assert.Equal(new[] { 42 }, facade.GetUsers("Nov", "Eva", 2012).Select(u => u.Id));
                     Assert.Equal(0, facade.GetUser(99).ClubId);
                 });
             }

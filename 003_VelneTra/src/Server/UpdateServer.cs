@@ -48,6 +48,9 @@ namespace VelneTra.Server
 
 		private UpdateServer()
 		{
+			// A bracket's JSON names the runtime type of its fights, which ServiceStack reads back
+			// only in the types listed here.
+			JsConfig.AllowRuntimeTypeInTypes.Add( typeof( SingleEliminationJsonDto ).FullName );
 		}
 
 		public static UpdateServer GetInstance()
