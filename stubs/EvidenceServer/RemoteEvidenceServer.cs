@@ -1,7 +1,10 @@
-// Replacement for the remote evidence server that the program reads base data from through
-// RemoteServer and RestHandler (app setting RemoteServerHost). It listens on 127.0.0.1 and
-// answers each REST command RemoteServer sends with TransferUnit JSON, computed from the data
-// file it is given at start.
+// Replacement for the remote evidence server and its services. It listens on 127.0.0.1 and
+// answers, from the data file it is given at start:
+// - each REST command RemoteServer sends (app setting RemoteServerHost) with TransferUnit JSON;
+// - the SOAP 1.1 calls of the synchronization service (SynchronizationServiceAddress): each table
+//   serialized with DataContractSerializer, as the WCF client reads it;
+// - ExportResults of the result export service (ExportResultsServiceAddress): it checks that it
+//   got a results document and keeps it.
 namespace EvidenceServer
 {
     using System;
@@ -9,8 +12,11 @@ namespace EvidenceServer
     using System.IO;
     using System.Linq;
     using System.Net;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Json;
     using System.Text.Json;
+    using System.Xml;
+    using System.Xml.Linq;
     using EvidenceTranserObjects;
     using ZaldaRel.Sortition.Implementation;
     using ZaldaRel.Sortition.Implementation.Combined;
@@ -26,6 +32,10 @@ namespace EvidenceServer
         public List<CombinedSortitionSystem> CombinedSortitionSystems { get; set; } = new List<CombinedSortitionSystem>();
         public List<SortitionConfiguration> SortitionConfigurations { get; set; } = new List<SortitionConfiguration>();
         public List<Diploma> Diplomas { get; set; } = new List<Diploma>();
+        public List<ClubDto> Clubs { get; set; } = new List<ClubDto>();
+        public List<LocationDto> Locations { get; set; } = new List<LocationDto>();
+        public List<CalendarCategoryDto> CalendarCategories { get; set; } = new List<CalendarCategoryDto>();
+        public List<AgeCategoryWeightCategoryDto> CategoryWeightCategories { get; set; } = new List<AgeCategoryWeightCategoryDto>();
     }
 
     public class Registration
@@ -43,7 +53,11 @@ namespace EvidenceServer
     public sealed class RemoteEvidenceServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
+        private const string ServiceNamespace = "http://tempuri.org/";
         private readonly EvidenceData data;
+
+        /// <summary>The results documents that ExportResults accepted, oldest first.</summary>
+        public List<string> ExportedResults { get; } = new List<string>();
 
         public RemoteEvidenceServer(int port, string dataFile)
         {
@@ -89,9 +103,20 @@ namespace EvidenceServer
             {
                 return; // stopped
             }
-            byte[] body = Answer(Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/')));
+            string soapAction = context.Request.Headers["SOAPAction"];
+            byte[] body;
+            if (soapAction != null)
+            {
+                using (var reader = new StreamReader(context.Request.InputStream))
+                    body = SoapAnswer(soapAction.Trim('"'), reader.ReadToEnd());
+                context.Response.ContentType = "text/xml; charset=utf-8";
+            }
+            else
+            {
+                body = Answer(Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/')));
+                context.Response.ContentType = "application/json";
+            }
             context.Response.StatusCode = body == null ? 404 : 200;
-            context.Response.ContentType = "application/json";
             if (body != null)
                 context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
@@ -132,6 +157,62 @@ namespace EvidenceServer
                     return Unit(diploma == null ? null : diploma.Content);
                 default:
                     return null;
+            }
+        }
+
+        /// <summary>The SOAP envelope answering one service action; null for an unknown one.</summary>
+        public byte[] SoapAnswer(string action, string request)
+        {
+            string operation = action.Substring(action.LastIndexOf('/') + 1);
+            switch (operation)
+            {
+                case "GetTableUser": return Soap(operation, data.Users.ToArray());
+                case "GetTableCalendar": return Soap(operation, data.Events.ToArray());
+                case "GetTableCategory": return Soap(operation, data.AgeCategories.ToArray());
+                case "GetTableCalendarCategory": return Soap(operation, data.CalendarCategories.ToArray());
+                case "GetTableWeightCategory": return Soap(operation, data.WeightCategories.ToArray());
+                case "GetTableCategoryWeightCategory": return Soap(operation, data.CategoryWeightCategories.ToArray());
+                case "GetTableClub": return Soap(operation, data.Clubs.ToArray());
+                case "GetTableLocation": return Soap(operation, data.Locations.ToArray());
+                case "ExportResults": return Soap(operation, ExportResults(request));
+                default: return null;
+            }
+        }
+
+        private bool ExportResults(string request)
+        {
+            XNamespace service = ServiceNamespace;
+            var document = XDocument.Parse(request).Descendants(service + "data").Select(d => d.Value).FirstOrDefault();
+            try
+            {
+                var results = XDocument.Parse(document ?? string.Empty).Root;
+                if (results.Name != "results" || results.Element("sortition") == null || results.Element("fights") == null)
+                    return false;
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+            lock (ExportedResults)
+                ExportedResults.Add(document);
+            return true;
+        }
+
+        private static byte[] Soap<T>(string operation, T result)
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (var writer = XmlWriter.Create(stream, new XmlWriterSettings { Encoding = new System.Text.UTF8Encoding(false) }))
+                {
+                    writer.WriteStartElement("s", "Envelope", "http://schemas.xmlsoap.org/soap/envelope/");
+                    writer.WriteStartElement("s", "Body", "http://schemas.xmlsoap.org/soap/envelope/");
+                    writer.WriteStartElement(operation + "Response", ServiceNamespace);
+                    new DataContractSerializer(typeof(T), operation + "Result", ServiceNamespace).WriteObject(writer, result);
+                    writer.WriteEndElement();
+                    writer.WriteEndElement();
+                    writer.WriteEndElement();
+                }
+                return stream.ToArray();
             }
         }
 

@@ -26,7 +26,7 @@ namespace VelneTra.Tests
         private static int categories, lastUser = 10;
 
         /// <summary>A new weight category of Juniors with that many racers, not registered elsewhere.</summary>
-        private static SortitionInfo Category(int racers)
+        internal static SortitionInfo Category(int racers)
         {
             var facade = DataLayerTests.Context.EvidenceFacade;
             int id = facade.SaveWeightCategory("draw " + (++categories), DataLayerTests.JuniorsId, DataLayerTests.EventId);
@@ -37,7 +37,7 @@ namespace VelneTra.Tests
         }
 
         /// <summary>Creates and saves the draw as createsortition's CreateAndSaveSortition does.</summary>
-        private static ISortition Create(SortitionInfo info, SortitionType type, SingleEliminationRepasage repassage = SingleEliminationRepasage.NoRepasage)
+        internal static ISortition Create(SortitionInfo info, SortitionType type, SingleEliminationRepasage repassage = SingleEliminationRepasage.NoRepasage)
         {
             var context = DataLayerTests.Context;
             var possible = context.SortitionFactory.GetPossibleSortitions(info.LoggedInUsers).ToList();

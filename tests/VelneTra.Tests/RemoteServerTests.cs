@@ -1,9 +1,6 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using EvidenceServer;
 using EvidenceTranserObjects;
@@ -16,16 +13,7 @@ namespace VelneTra.Tests
     /// <summary>Base reads from the replacement evidence server, with the settings pointed at it.</summary>
     public class RemoteServerTests
     {
-        private static readonly int Port = FreePort();
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
+        private static readonly int Port = TestSettings.FreePort();
 
         private static RemoteEvidenceServer StartServer()
         {
@@ -43,27 +31,19 @@ namespace VelneTra.Tests
         /// <summary>Builds the facade anew with AutoCheckRemoteServer true and the host at the replacement.</summary>
         private static void WithRemoteSettings(Action<EvidenceFacade> test)
         {
-            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            var settings = config.AppSettings.Settings;
-            string autoCheck = settings["AutoCheckRemoteServer"].Value, host = settings["RemoteServerHost"].Value;
             var instance = typeof(EvidenceFacade).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
             Database.Ensure();
-            try
+            using (new TestSettings(Tuple.Create("AutoCheckRemoteServer", "true"), Tuple.Create("RemoteServerHost", string.Format("http://127.0.0.1:{0}/", Port))))
             {
-                settings["AutoCheckRemoteServer"].Value = "true";
-                settings["RemoteServerHost"].Value = string.Format("http://127.0.0.1:{0}/", Port);
-                config.Save();
-                ConfigurationManager.RefreshSection("appSettings");
-                instance.SetValue(null, null);
-                test(EvidenceFacade.GetInstance());
-            }
-            finally
-            {
-                settings["AutoCheckRemoteServer"].Value = autoCheck;
-                settings["RemoteServerHost"].Value = host;
-                config.Save();
-                ConfigurationManager.RefreshSection("appSettings");
-                instance.SetValue(null, null);
+                try
+                {
+                    instance.SetValue(null, null);
+                    test(EvidenceFacade.GetInstance());
+                }
+                finally
+                {
+                    instance.SetValue(null, null);
+                }
             }
         }
 
