@@ -290,6 +290,8 @@ namespace VelneTra
                 return;
             CreateSortitionModel sortitionModel = this.DataContext as CreateSortitionModel;
             var sortition = (SortitionInfo)this.PART_SelectionAgeWeightCategories.SelectedItem;
+            // Saving and the diplomas work on the draw shown.
+            ((EventOrganisationModel)this.DataContext).CurrentWeightCategorySortition = sortition;
             // The sortition is loaded on first display only, by current event, parent age category
             // and sortition id. If nothing is stored, Sortition stays null, and the type checks
             // below end in BadSortitionConfigurationException.

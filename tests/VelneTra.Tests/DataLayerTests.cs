@@ -200,5 +200,16 @@ namespace VelneTra.Tests
                 SqlCeHelper.ExecuteNonQuery(Database.ConnectionString, CommandType.Text, "DELETE FROM CombinedSortitionSystem WHERE Racers = 99");
             }
         }
+
+        [Fact]
+        public void QrCode_ReadAsTypedOnACzechKeyboard()
+        {
+            // A reader typing "123-abc" on a Czech layout sends "+ěš=abc".
+            string typed = VelneTra.Helpers.QrCodeHelper.ReplaceIllegalCharacters("+ěš=abc");
+            Assert.Equal("123-abc", typed);
+            Assert.Equal(123, VelneTra.Helpers.QrCodeHelper.ExtractUserId(typed));
+            Assert.Throws<InvalidOperationException>(() => VelneTra.Helpers.QrCodeHelper.ExtractUserId("123"));
+            Assert.Throws<InvalidOperationException>(() => VelneTra.Helpers.QrCodeHelper.ExtractUserId("x-abc"));
+        }
     }
 }

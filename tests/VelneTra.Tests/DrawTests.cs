@@ -370,5 +370,31 @@ namespace VelneTra.Tests
             Assert.Throws<InvalidOperationException>(() => new CombinedSortitionSystem { PlayingSystemEncoded = "" });
             Assert.Throws<FormatException>(() => new CombinedSortitionSystem { SortitionSystemEncoded = "A/x" });
         }
+
+        [Fact]
+        public void ResultHelper_PointsByResultType()
+        {
+            Assert.Equal(100m, VelneTra.Helpers.SortitionResultHelper.CountWinnerPoints(FightResultType.Ippon, null));
+            Assert.Equal(1m, VelneTra.Helpers.SortitionResultHelper.CountWinnerPoints(FightResultType.Yuko, null));
+            Assert.Equal(0.5m, VelneTra.Helpers.SortitionResultHelper.CountWinnerPoints(FightResultType.Hantei, null));
+            Assert.Equal(100m, VelneTra.Helpers.SortitionResultHelper.CountWinnerPoints(null, FightLoserResultType.HansokuMakePrime));
+        }
+
+        [Fact]
+        public void ResultHelper_DirectHansokuMakeLosesTheRacersOpenFights()
+        {
+            var draw = (RoundRobinSortition)Factory().CreateSortitionByType(Racers(4), SortitionType.RoundRobin, new Dictionary<string, object>());
+            NumberFights(draw);
+            var played = draw.Fights.First(f => f.Racer1.Id != 4 && f.Racer2.Id != 4);
+            draw.AddResult(Result(played));
+
+            VelneTra.Helpers.SortitionResultHelper.SetHansokuMakePrimeToNextFight(draw, 4);
+
+            var withFour = draw.Fights.Where(f => f.Racer1.Id == 4 || f.Racer2.Id == 4).ToList();
+            Assert.Equal(3, withFour.Count);
+            Assert.All(withFour, f => { Assert.Equal(4, f.FightResult.Loser.Id); Assert.Equal(FightLoserResultType.HansokuMakePrime, f.FightResult.ResultLoserType); });
+            Assert.Equal(Result(played).Winner, played.FightResult.Winner);
+            Assert.All(draw.Fights.Where(f => !withFour.Contains(f) && f != played), f => Assert.Null(f.FightResult));
+        }
     }
 }

@@ -68,7 +68,7 @@ namespace VelneTra.Helpers
             document.Close();
 
             // Opens the PDF with the shell's default handler.
-            Process.Start(fileName);
+            Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace VelneTra.Helpers
                 GC.Collect();
             }
 
-            Process.Start(fileName);
+            Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace VelneTra.Helpers
             File.WriteAllBytes(fileName, ms.ToArray());
 
 
-            Process.Start(fileName);
+            Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
         }
 
         private static void CreateFonts()
