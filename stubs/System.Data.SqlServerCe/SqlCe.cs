@@ -204,30 +204,13 @@ namespace System.Data.SqlServerCe
         public override object GetValue(int ordinal)
         {
             object value = inner.GetValue(ordinal);
-            if (value is DBNull)
+            Type type = GetFieldType(ordinal);
+            if (value is DBNull || type.IsInstanceOfType(value))
                 return value;
-            switch (DeclaredType(ordinal))
-            {
-                case "INT": case "INTEGER": case "SMALLINT": case "TINYINT":
-                    return Convert.ToInt32(value, CultureInfo.InvariantCulture);
-                case "BIGINT":
-                    return Convert.ToInt64(value, CultureInfo.InvariantCulture);
-                case "BIT":
-                    return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
-                case "DATETIME":
-                    return Convert.ToDateTime(value, CultureInfo.InvariantCulture);
-                case "MONEY": case "NUMERIC": case "DECIMAL":
-                    return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
-                case "FLOAT":
-                    return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                case "REAL":
-                    return Convert.ToSingle(value, CultureInfo.InvariantCulture);
-                case "":
-                    // An expression such as MAX(id) has no declared type; SQL Server Compact gives an int.
-                    return value is long l && l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : value;
-                default:
-                    return value;
-            }
+            if (type == typeof(object))
+                // An expression such as MAX(id) has no declared type; SQL Server Compact gives an int.
+                return value is long l && l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : value;
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
         private string DeclaredType(int ordinal)

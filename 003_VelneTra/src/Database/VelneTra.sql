@@ -27,7 +27,7 @@ CREATE TABLE WeightCategory (
     Persist BIT, CalendarId INT, Inserted DATETIME, Changed DATETIME, Deleted DATETIME)
 GO
 CREATE TABLE CalendarCategory (
-    Id INT PRIMARY KEY, CalendarId INT, CategoryId INT, Inserted DATETIME, Deleted DATETIME)
+    Id INT PRIMARY KEY, CalendarId INT, CategoryId INT)
 GO
 CREATE TABLE CategoryWeightCategory (
     CateboryWeightCategoryId INT PRIMARY KEY, CategoryId INT, WeightCategoryId INT,
