@@ -266,6 +266,18 @@ namespace VelneTra.Tests
         }
 
         [Fact]
+        public void RoundRobin_DrawsTheRacersInRandomOrder()
+        {
+            var firstPairs = new HashSet<string>();
+            for (int attempt = 0; attempt < 30; attempt++)
+            {
+                var first = Factory().CreateSortitionByType(Racers(4), SortitionType.RoundRobin, new Dictionary<string, object>()).Fights[0];
+                firstPairs.Add(string.Join("-", new[] { first.Racer1.Id, first.Racer2.Id }.OrderBy(id => id)));
+            }
+            Assert.True(firstPairs.Count > 1);
+        }
+
+        [Fact]
         public void GetPossibleSortitions_ChoosesByRacerCount()
         {
             var factory = Factory();
