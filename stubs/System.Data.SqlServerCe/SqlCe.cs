@@ -49,8 +49,6 @@ namespace System.Data.SqlServerCe
             return Transaction;
         }
 
-        public void Close() { Inner.Close(); }
-
         public void Dispose() { Inner.Dispose(); }
     }
 
@@ -103,13 +101,11 @@ namespace System.Data.SqlServerCe
     {
         public SqlCeParameter(string parameterName, SqlDbType dbType)
         {
+            // SQLite takes the value's own type, so the declared type is not kept.
             ParameterName = parameterName;
-            SqlDbType = dbType;
         }
 
         public string ParameterName { get; set; }
-
-        public SqlDbType SqlDbType { get; set; }
 
         public object Value { get; set; }
     }
