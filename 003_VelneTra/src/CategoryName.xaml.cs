@@ -18,6 +18,11 @@ namespace VelneTra
             this.PART_Caption.Content = AppLocalizationManager.GetString("Name");
             this.PART_Save.Content = AppLocalizationManager.GetString("Save");
             this.PART_Cancel.Content = AppLocalizationManager.GetString("Cancel");
+            this.RegisterUIEvents();
+        }
+
+        private void RegisterUIEvents()
+        {
             this.PART_Save.Click += (s, e) =>
             {
                 var selected = this.PART_Categories.SelectedItem as WeightCategoryDto;

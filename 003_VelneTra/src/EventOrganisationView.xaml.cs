@@ -66,6 +66,7 @@ namespace VelneTra
             this.RegisterUIEvents();
             PART_Diploma.Visibility = System.Windows.Visibility.Hidden;
             PART_Print.Visibility = System.Windows.Visibility.Hidden;
+            button_Save.Visibility = System.Windows.Visibility.Hidden;
             this.DataContext = model;
             // The public setter allows another print manager to replace this default.
             this.PrintManager = new PdfDirectPrintManager();
@@ -85,6 +86,7 @@ namespace VelneTra
             this.PART_Settings.Click += PART_Settings_Click;
             this.PART_Diploma.Click += PART_Diploma_Click;
             this.PART_Export.Click += PART_Export_Click;
+            this.button_Save.Click += button_Save_Click;
         }
 
         private void LoadData(EventOrganisationModel model)
@@ -312,10 +314,11 @@ namespace VelneTra
             
             var editMode = EditMode.Control;
 
-            // Print and Diploma are hidden in the constructor and shown only from here, so they
-            // become usable once a category has been displayed.
+            // Print, Diploma and Save are hidden in the constructor and shown only from here, so
+            // they become usable once a category has been displayed.
             PART_Diploma.Visibility = System.Windows.Visibility.Visible;
             PART_Print.Visibility = System.Windows.Visibility.Visible;
+            button_Save.Visibility = System.Windows.Visibility.Visible;
             DrawingTable drawingTable = null;
             if (sortition.Sortition is RoundRobinSortition)
             {

@@ -21,6 +21,11 @@ namespace VelneTra
             this.PART_Print.Content = AppLocalizationManager.GetString("Print");
             this.PART_Cancel.Content = AppLocalizationManager.GetString("Cancel");
             this.PART_Path.Text = Properties.Settings.Default.EXPORT_PATH;
+            this.RegisterUIEvents();
+        }
+
+        private void RegisterUIEvents()
+        {
             this.PART_Browse.Click += (s, e) =>
             {
                 using (var dialog = new System.Windows.Forms.FolderBrowserDialog { SelectedPath = this.PART_Path.Text })

@@ -29,6 +29,11 @@ namespace VelneTra
             this.PART_Users.Columns[2].Header = AppLocalizationManager.GetString("Forename");
             this.PART_Users.Columns[3].Header = AppLocalizationManager.GetString("DateOfBirth");
             this.PART_Users.Columns[4].Header = AppLocalizationManager.GetString("Club");
+            this.RegisterUIEvents();
+        }
+
+        private void RegisterUIEvents()
+        {
             this.PART_Find.Click += (s, e) => this.Find();
             this.PART_Select.Click += (s, e) => this.Select();
             this.PART_Users.MouseDoubleClick += (s, e) => this.Select();

@@ -21,6 +21,11 @@ namespace VelneTra
             this.Title = AppLocalizationManager.GetString("PrintSelectedClubs");
             this.PART_Print.Content = AppLocalizationManager.GetString("Print");
             this.PART_Cancel.Content = AppLocalizationManager.GetString("Cancel");
+            this.RegisterUIEvents();
+        }
+
+        private void RegisterUIEvents()
+        {
             this.PART_Print.Click += (s, e) =>
             {
                 var model = (SelectPrintClubsModel)this.DataContext;

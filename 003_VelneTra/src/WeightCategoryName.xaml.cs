@@ -15,6 +15,12 @@ namespace VelneTra
             this.PART_Caption.Content = AppLocalizationManager.GetString("SetWeightCategoryNewName");
             this.PART_Save.Content = AppLocalizationManager.GetString("Save");
             this.PART_Cancel.Content = AppLocalizationManager.GetString("Cancel");
+            this.RegisterUIEvents();
+            this.PART_Name.Focus();
+        }
+
+        private void RegisterUIEvents()
+        {
             this.PART_Save.Click += (s, e) =>
             {
                 if (string.IsNullOrWhiteSpace(this.PART_Name.Text))
@@ -24,7 +30,6 @@ namespace VelneTra
                 }
                 this.DialogResult = true;
             };
-            this.PART_Name.Focus();
         }
 
         public string CategoryName

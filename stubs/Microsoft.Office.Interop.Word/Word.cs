@@ -9,14 +9,11 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdReplace
     {
-        wdReplaceNone = 0,
-        wdReplaceOne = 1,
         wdReplaceAll = 2
     }
 
     public enum WdSaveFormat
     {
-        wdFormatDocument = 0,
         wdFormatPDF = 17
     }
 

@@ -14,8 +14,6 @@ namespace Spire.Pdf
 
         public void LoadFromFile(string fileName)
         {
-            if (!File.Exists(fileName))
-                throw new FileNotFoundException("The PDF file does not exist.", fileName);
             this.fileName = fileName;
         }
 

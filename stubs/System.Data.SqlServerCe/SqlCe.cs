@@ -110,6 +110,27 @@ namespace System.Data.SqlServerCe
         public object Value { get; set; }
     }
 
+    public sealed class SqlCeParameterCollection
+    {
+        private readonly SqliteCommand command;
+
+        internal SqlCeParameterCollection(SqliteCommand command)
+        {
+            this.command = command;
+        }
+
+        public SqlCeParameter Add(SqlCeParameter parameter)
+        {
+            object value = parameter.Value;
+            if (value == null)
+                value = DBNull.Value;
+            else if (value is Enum)
+                value = Convert.ToInt32(value);
+            command.Parameters.AddWithValue(parameter.ParameterName, value);
+            return parameter;
+        }
+    }
+
     public sealed class SqlCeCommand : IDisposable
     {
         private readonly SqliteCommand inner;
@@ -117,6 +138,7 @@ namespace System.Data.SqlServerCe
         internal SqlCeCommand(SqlCeConnection connection)
         {
             inner = connection.Inner.CreateCommand();
+            Parameters = new SqlCeParameterCollection(inner);
             if (connection.Transaction != null)
                 inner.Transaction = connection.Transaction.Inner;
         }
@@ -125,13 +147,7 @@ namespace System.Data.SqlServerCe
 
         public string CommandText { get; set; }
 
-        public void AddParameters(SqlCeParameter[] parameters)
-        {
-            if (parameters == null)
-                return;
-            foreach (var parameter in parameters)
-                inner.Parameters.AddWithValue(parameter.ParameterName, ToSqlite(parameter.Value));
-        }
+        public SqlCeParameterCollection Parameters { get; private set; }
 
         public int ExecuteNonQuery()
         {
@@ -165,15 +181,6 @@ namespace System.Data.SqlServerCe
                 if (used.Success)
                     parameter.ParameterName = used.Value;
             }
-        }
-
-        private static object ToSqlite(object value)
-        {
-            if (value == null)
-                return DBNull.Value;
-            if (value is Enum)
-                return Convert.ToInt32(value);
-            return value;
         }
 
         /// <summary>Turns the T-SQL forms of the program's SQL and schema into SQLite's.</summary>

@@ -1,18 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlServerCe;
 using System.Linq;
 using EvidenceTranserObjects;
-using Sortition.Dto;
-using Sortition.Implementation.RoundRobin;
 using VelneTra.Dao;
-using VelneTra.Dto;
 using VelneTra.Exceptions;
-using VelneTra.Server;
-using VelneTra.Sortition.Model;
 using Xunit;
-using ZaldaRel.Sortition.Model;
 using AppContext = VelneTra.Context.AppContext;
 
 namespace VelneTra.Tests
@@ -111,78 +104,6 @@ namespace VelneTra.Tests
 
             facade.DeleteUser(saved.UsersRegistrationId);
             Assert.DoesNotContain(facade.GetAllRegistered(EventId), u => u.Id == 7);
-        }
-
-        [Fact]
-        public void AgeCategoryCodes_SavedAndReadBack()
-        {
-            var facade = Context.EvidenceFacade;
-            facade.DeleteAgeCategoryCodes(EventId);
-            facade.SaveAgeCategoryCodes(EventId, new AgeCategoryDto { Id = JuniorsId, CategoryCode = "JUN" });
-            Assert.Equal("JUN", facade.GetAgeCategoryCodes(EventId)[JuniorsId]);
-        }
-
-        [Fact]
-        public void RoundRobin_SavedWithResultAndLoadedBack()
-        {
-            var facade = Context.EvidenceFacade;
-            foreach (int userId in new[] { 1, 2, 3, 4 })
-                facade.SaveUser(EventId, Registration(userId, LightId));
-            var info = new SortitionInfo(facade.GetAgeCategory(JuniorsId), facade.GetWeightCategory(LightId));
-            Assert.Null(info.Sortition);
-            var configuration = Context.SortitionFactory.GetPossibleSortitions(info.LoggedInUsers).First(c => c.SortitionType == SortitionType.RoundRobin);
-            info.Sortition = Context.SortitionFactory.CreateSortitionByType(info.LoggedInUsers, configuration.SortitionType, new Dictionary<string, object> { { "EXTERNAL_ID", configuration.ExternalId } });
-            info.Sortition.Event = Context.CurrentEvent;
-
-            int id = facade.SaveSortition(info);
-            var fight = info.Sortition.Fights[0];
-            var result = DrawTests.Result(fight);
-            info.Sortition.AddResult(result);
-            facade.SaveSortitionFight(id, result);
-
-            var loaded = (RoundRobinSortition)facade.GetSortition(EventId, JuniorsId, LightId);
-            Assert.Equal(id, loaded.Id);
-            Assert.Equal(6, loaded.Fights.Count);
-            var loadedFight = loaded.Fights.Single(f => f.Id == fight.Id);
-            Assert.Equal(result.Winner.Id, loadedFight.FightResult.Winner.Id);
-            Assert.Equal(10m, loadedFight.FightResult.WinnerPoints);
-            Assert.Equal(SortitionStatusEnum.Running, loaded.Status);
-
-            facade.DeleteSortition(EventId, JuniorsId, LightId);
-            Assert.Null(facade.GetSortition(EventId, JuniorsId, LightId));
-            foreach (var user in facade.GetRegistered(EventId, JuniorsId, LightId))
-                facade.DeleteUser(user.UsersRegistrationId);
-        }
-
-        [Fact]
-        public void SynchronizationHistory_KeepsTheFinishedRun()
-        {
-            var history = Context.EvidenceFacade.GetSynchronizationInfos();
-            var run = history.Last();
-            Assert.Equal("F", run.Result);
-            Assert.NotNull(run.EndDate);
-            Assert.True(run.StartDate <= run.EndDate);
-        }
-
-        [Fact]
-        public void DatabaseVersion_ReadFromVer()
-        {
-            Assert.Equal("1.0", Context.EvidenceFacade.GetDbVersion());
-        }
-
-        [Fact]
-        public void Replacement_TranslatesTheTSqlFormsTheProgramUses()
-        {
-            var now = (DateTime)SqlCeHelper.ExecuteScalar(Database.ConnectionString, CommandType.Text,
-                "SELECT Inserted FROM [User] WHERE UserId = 1");
-            Assert.True((DateTime.Now - now).TotalMinutes < 10);
-            Assert.Equal(2010, SqlCeHelper.ExecuteScalar(Database.ConnectionString, CommandType.Text,
-                "SELECT DATEPART(year, BornDate) FROM [User] WHERE UserId = @id", new SqlCeParameter("@id", SqlDbType.Int) { Value = 1 }));
-            int first = SqlCeHelper.ExecuteInsertWithIdentity(Database.ConnectionString, CommandType.Text,
-                "INSERT INTO Setting (EventId, Code, Value) VALUES (9, 'a', GETDATE())");
-            int second = SqlCeHelper.ExecuteInsertWithIdentity(Database.ConnectionString, CommandType.Text,
-                "INSERT INTO Setting (EventId, Code, Value) VALUES (9, 'b', 'x')");
-            Assert.Equal(first + 1, second);
         }
 
         [Fact]

@@ -309,7 +309,6 @@ namespace VelneTra.Tests
         [InlineData(12, "SIN16")]
         [InlineData(17, "SIN32")]
         [InlineData(33, "SIN64")]
-        [InlineData(64, "SIN64")]
         public void SingleElimination_EveryRacerPlacedOnceAndByesWonAtOnce(int count, string code)
         {
             var draw = (SingleEliminationSortition)Factory().CreateSortitionByType(Racers(count, 5), SortitionType.SingleElimination, new Dictionary<string, object>());

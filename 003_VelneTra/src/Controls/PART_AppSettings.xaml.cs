@@ -27,7 +27,6 @@ namespace VelneTra.Controls
             this.PART_QrTab.Header = AppLocalizationManager.GetString("AuxiliaryQrCode");
             this.PART_LanguageCaption.Content = AppLocalizationManager.GetString("Language");
             this.PART_ClientCache.Content = AppLocalizationManager.GetString("ClientCache");
-            this.PART_OpenedMainMenu.Content = AppLocalizationManager.GetString("OpenedMainMenu");
             this.PART_ExportPathCaption.Content = AppLocalizationManager.GetString("PrintPaths");
             this.PART_CsvExportPathCaption.Content = AppLocalizationManager.GetString("ExportData");
             this.PART_ImportPathCaption.Content = AppLocalizationManager.GetString("ImportData");
@@ -43,6 +42,11 @@ namespace VelneTra.Controls
                 { AppLocalizationManager.LANGUAGE_DEFAULT_CODE, AppLocalizationManager.GetString("EnglishLanguage") }
             };
             this.LoadSettings();
+            this.RegisterUIEvents();
+        }
+
+        private void RegisterUIEvents()
+        {
             this.PART_Save.Click += (s, e) => this.SaveSettings();
         }
 
@@ -56,7 +60,6 @@ namespace VelneTra.Controls
             var settings = Properties.Settings.Default;
             this.PART_Language.SelectedValue = settings.LANGUAGE_CULTURE;
             this.PART_ClientCache.IsChecked = settings.ENABLE_CLIENT_CACHE;
-            this.PART_OpenedMainMenu.IsChecked = settings.OPENED_MAIN_MENU;
             this.PART_ExportPath.Text = settings.EXPORT_PATH;
             this.PART_CsvExportPath.Text = settings.CSV_EXPORT_PATH;
             this.PART_ImportPath.Text = settings.RACERS_IMPORT_PATH;
@@ -80,7 +83,6 @@ namespace VelneTra.Controls
                 settings.LANGUAGE_CULTURE = (string)this.PART_Language.SelectedValue;
             settings.ENABLE_CLIENT_CACHE = this.PART_ClientCache.IsChecked == true;
             ClientCache.ClientCacheEnabled = settings.ENABLE_CLIENT_CACHE;
-            settings.OPENED_MAIN_MENU = this.PART_OpenedMainMenu.IsChecked == true;
             settings.EXPORT_PATH = this.PART_ExportPath.Text;
             settings.CSV_EXPORT_PATH = this.PART_CsvExportPath.Text;
             settings.RACERS_IMPORT_PATH = this.PART_ImportPath.Text;

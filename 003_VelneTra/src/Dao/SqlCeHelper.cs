@@ -142,7 +142,9 @@ namespace VelneTra.Dao
             SqlCeCommand command = connection.CreateCommand();
             command.CommandType = commandType;
             command.CommandText = sql;
-            command.AddParameters(parameters);
+            if (parameters != null)
+                foreach (SqlCeParameter parameter in parameters)
+                    command.Parameters.Add(parameter);
             return command;
         }
     }

@@ -38,20 +38,17 @@ namespace VelneTra.Server
 
         public IList<UserDto> GetUsers(string lastName, string firstName)
         {
-            return this.getData<List<UserDto>>(restHandler.GetData<List<UserDto>>(string.Format("Users/LastName={0}&FirstName={1}",
-                Uri.EscapeDataString(lastName ?? string.Empty), Uri.EscapeDataString(firstName ?? string.Empty))));
+            return this.getData<List<UserDto>>(restHandler.GetData<List<UserDto>>(string.Format("Users/LastName={0}&FirstName={1}", lastName, firstName)));
         }
 
         public IList<UserDto> GetUsers(string lastName, string firstName, DateTime? dateOfBirth)
         {
-            return this.getData<List<UserDto>>(restHandler.GetData<List<UserDto>>(string.Format("Users/LastName={0}&FirstName={1}&DateOfBirth={2:yyyy-MM-dd}",
-                Uri.EscapeDataString(lastName ?? string.Empty), Uri.EscapeDataString(firstName ?? string.Empty), dateOfBirth)));
+            return this.getData<List<UserDto>>(restHandler.GetData<List<UserDto>>(string.Format("Users/LastName={0}&FirstName={1}&DateOfBirth={2:yyyy-MM-dd}", lastName, firstName, dateOfBirth)));
         }
 
         public IList<UserDto> GetUsers(string lastName, string firstName, int yearOfBirth)
         {
-            return this.getData<List<UserDto>>(restHandler.GetData<List<UserDto>>(string.Format("Users/LastName={0}&FirstName={1}&YearOfBirth={2}",
-                Uri.EscapeDataString(lastName ?? string.Empty), Uri.EscapeDataString(firstName ?? string.Empty), yearOfBirth)));
+            return this.getData<List<UserDto>>(restHandler.GetData<List<UserDto>>(string.Format("Users/LastName={0}&FirstName={1}&YearOfBirth={2}", lastName, firstName, yearOfBirth)));
         }
 
         public bool IsUserRegistered(int eventId, UserDto user)

@@ -18,7 +18,7 @@ namespace ZaldaRel.Sortition.Implementation
 
         /// <summary>
         /// Setting Racers makes the shuffled list the same instance, until ShuffleRacers replaces
-        /// racers with a new list.
+        /// shuffeledRacers with a new list.
         /// </summary>
         public IList<UserDto> Racers
         {
