@@ -138,7 +138,6 @@ namespace VelneTra
 
                 if (ageCategory.Gender == "B")
                 {
-                    userGridForNone.RowEditEnding += dataGrid_WeightCategories_RowEditEnding;
                     userGridForNone.AllowCategories();
                     userGridForNone.CategoryCreated += registeredUser_CategoryCreated;
                     userGridForNone.CategoryChanged += registeredUser_CategoryChanged;
@@ -176,7 +175,6 @@ namespace VelneTra
                 userGridForWeight.RowEditEnding += dataGrid_WeightCategories_RowEditEnding;
                 if (ageCategory.Gender == "B")
                 {
-                    userGridForWeight.RowEditEnding += dataGrid_WeightCategories_RowEditEnding;
                     userGridForWeight.AllowCategories();
                     userGridForWeight.CategoryCreated += registeredUser_CategoryCreated;
                     userGridForWeight.CategoryChanged += registeredUser_CategoryChanged;
@@ -241,7 +239,7 @@ namespace VelneTra
                             if (tab.Content is RegisteredUsersGrid)
                             {
                                 var grid = (RegisteredUsersGrid)tab.Content;
-                                int rows = grid.DataSource.ToList().Count();
+                                int rows = grid.DataSource == null ? 0 : grid.DataSource.Count;
                                 if (rows == 0)
                                 {
                                     tab.Header = newCategoryName;

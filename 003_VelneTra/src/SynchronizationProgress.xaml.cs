@@ -207,9 +207,9 @@ namespace VelneTra
                 s.Reset();
 
                 // Local weight categories are written back after the WeightCategory table is
-                // loaded and before the age/weight links that refer to them. Only Id and Name are
-                // passed on; Description and the weight range read earlier are not used by the
-                // save.
+                // loaded and before the age/weight links that refer to them. Only Id, Name and
+                // the event are passed on; Description and the weight range read earlier are not
+                // used by the save.
                 foreach (var category1 in persistCategories)
                 {
                     SaveCategory(category1);
@@ -254,6 +254,7 @@ namespace VelneTra
                         category.Description = SqlCeHelper.GetString(reader.GetValue(2));
                         category.WeightFrom = reader.IsDBNull(3) ? 0 : reader.GetInt32(3);
                         category.WeightTo = reader.IsDBNull(4) ? 0 : reader.GetInt32(4);
+                        category.CalendarId = SqlCeHelper.GetInt32(reader.GetValue(5));
                         category.Persist = true;
                         persistCategories.Add(category);
                     }
@@ -310,7 +311,9 @@ namespace VelneTra
                 p1.Value = category.Name;
                 var p2 = new SqlCeParameter("@id", SqlDbType.Int);
                 p2.Value = category.Id;
-                var parameters = new[] { p1, p2 };
+                var p3 = new SqlCeParameter("@calendarId", SqlDbType.Int);
+                p3.Value = category.CalendarId;
+                var parameters = new[] { p1, p2, p3 };
                 SqlCeHelper.ExecuteNonQuery(cs, CommandType.Text, SqlQueries.SaveWeightCategory, parameters);
             }
             catch (Exception ex)

@@ -342,7 +342,6 @@ namespace VelneTra
 					var vs = new DrawingTable(mode);
 					vs.SortitionChanged += Sortition_Changed;
 					vs.SortitionRacerInserting += TableDrawingOnSortitionRacerInserting;
-					vs.SortitionRacerInserted += TableDrawingOnSortitionRacerInserted;
 					vs.Sortition = sortitionInfo.Sortition;
 					this.CurrentControl = vs;
 				}

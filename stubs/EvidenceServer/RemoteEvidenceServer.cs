@@ -50,6 +50,20 @@ namespace EvidenceServer
         public byte[] Content { get; set; }
     }
 
+    /// <summary>
+    /// A combined system with the members the client reads: its rules go encoded, and setting
+    /// them rebuilds the parsed ones, which the client cannot fill.
+    /// </summary>
+    public class CombinedSystemAnswer
+    {
+        public int Id { get; set; }
+        public int Racers { get; set; }
+        public string Description { get; set; }
+        public bool UseCorrectionSortition { get; set; }
+        public string PlayingSystemEncoded { get; set; }
+        public string SortitionSystemEncoded { get; set; }
+    }
+
     public sealed class RemoteEvidenceServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
@@ -149,7 +163,11 @@ namespace EvidenceServer
                 case "UserRegistered":
                     return Unit(data.Registrations.Any(r => r.EventId == Int(args, "EventId") && r.UserId == Int(args, "UserId")));
                 case "CombinedSortitionSystems":
-                    return Unit(data.CombinedSortitionSystems);
+                    return Unit(data.CombinedSortitionSystems.Select(c => new CombinedSystemAnswer
+                    {
+                        Id = c.Id, Racers = c.Racers, Description = c.Description, UseCorrectionSortition = c.UseCorrectionSortition,
+                        PlayingSystemEncoded = c.PlayingSystemEncoded, SortitionSystemEncoded = c.SortitionSystemEncoded
+                    }).ToList());
                 case "SortitionConfigurations":
                     return Unit(data.SortitionConfigurations);
                 case "Diploma":

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using Sortition;
 using Sortition.Implementation.Combined;
@@ -6,6 +7,7 @@ using Sortition.Implementation.Match;
 using Sortition.Implementation.RoundRobin;
 using Sortition.Implementation.SingleElimination;
 using Sortition.Model;
+using VelneTra.Dao;
 using VelneTra.Dto;
 using VelneTra.Sortition.Model;
 using Xunit;
@@ -94,6 +96,53 @@ namespace VelneTra.Tests
             loaded = Load(info);
             Assert.Equal(SortitionStatusEnum.Finshed, loaded.Status);
             Assert.Equal(draw.Fights.Select(f => f.FightResult.Winner.Id), loaded.Fights.Select(f => f.FightResult.Winner.Id));
+            Assert.Equal(draw.Winners.Select(w => w.Racer.Id), loaded.Winners.Select(w => w.Racer.Id));
+        }
+
+        [Fact]
+        public void RoundRobin_TieOrderedByHand_KeepsThosePlacesAfterReload()
+        {
+            var info = Category(3);
+            var draw = Create(info, SortitionType.RoundRobin);
+            var facade = DataLayerTests.Context.EvidenceFacade;
+            foreach (var fight in draw.Fights)
+            {
+                // The lower id wins, but the last racer beats the first: all three tie.
+                var result = DrawTests.Result(fight);
+                if (result.Loser.Id - result.Winner.Id == 2)
+                {
+                    var first = result.Winner;
+                    result.Winner = result.Loser;
+                    result.Loser = first;
+                }
+                draw.AddResult(result);
+                facade.SaveSortitionFight(draw.Id, result);
+            }
+            Assert.Equal(SortitionStatusEnum.ManualResultCorrectionNecessary, draw.Status);
+            // The organiser types the places into the table, as drawingTable_OrderChanged saves them.
+            int place = 3;
+            foreach (var racer in draw.Racers.OrderBy(r => r.Id))
+            {
+                racer.Order = place--;
+                facade.UpdateUserOrder(racer);
+            }
+
+            var loaded = Load(info);
+            Assert.Equal(draw.Racers.Select(r => r.Id).OrderByDescending(i => i), loaded.Winners.Select(w => w.Racer.Id));
+            Assert.Equal(new[] { 1, 2, 3 }, loaded.Winners.Select(w => w.Order));
+        }
+
+        [Fact]
+        public void RoundRobin_OfARacerInTwoCategories_LoadsWholeWithHisRegistrationInIt()
+        {
+            DataLayerTests.Context.EvidenceFacade.SaveUser(DataLayerTests.EventId, DataLayerTests.Registration(lastUser + 1, DataLayerTests.HeavyId));
+            var info = Category(3);
+            var draw = Create(info, SortitionType.RoundRobin);
+            Play(draw, draw.Fights[0]);
+
+            var loaded = Load(info);
+            Assert.Equal(draw.Fights.Select(f => f.Racer1.Id), loaded.Fights.Select(f => f.Racer1.Id));
+            Assert.All(loaded.Racers, r => Assert.Equal(info.WeightCategory.Id, r.EventWeightCategoryId));
         }
 
         [Fact]
@@ -154,6 +203,30 @@ namespace VelneTra.Tests
             Assert.NotNull(loaded.FinalSortition);
             Assert.Equal(SortitionStatusEnum.Running, loaded.Status);
             Assert.NotNull(loaded.QualificationSortitions["A"].Fights.Single(f => f.Id == group.Fights[0].Id).FightResult);
+        }
+
+        [Fact]
+        public void Combined_PlayedToTheEndAfterReload_KeepsOneRowPerGroupAndEveryClose()
+        {
+            var info = Category(8);
+            int groupRows = (int)SqlCeHelper.ExecuteScalar(Database.ConnectionString, CommandType.Text, "SELECT COUNT(*) FROM Sortition WHERE Type = 'COMRR'", null);
+            Create(info, SortitionType.Combined);
+            var facade = DataLayerTests.Context.EvidenceFacade;
+            var draw = (CombinedSortition)Load(info);
+            info.Sortition = draw;
+            draw.SortitionFinalFilled += (s, e) => facade.SaveSortition(info);
+            foreach (var group in draw.QualificationSortitions.Values)
+            {
+                foreach (var fight in group.Fights)
+                    Play(group, fight);
+                facade.SaveSortitionClosed(group.Id);
+            }
+
+            var loaded = (CombinedSortition)Load(info);
+            Assert.Equal(2, (int)SqlCeHelper.ExecuteScalar(Database.ConnectionString, CommandType.Text,
+                "SELECT COUNT(*) FROM Sortition WHERE Type = 'COMRR'", null) - groupRows);
+            Assert.All(loaded.QualificationSortitions.Values, g => Assert.NotNull(g.Closed));
+            Assert.Equal(SortitionStatusEnum.Finshed, loaded.QualificationSortitions["A"].Status);
         }
     }
 }

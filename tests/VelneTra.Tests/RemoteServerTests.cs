@@ -21,6 +21,7 @@ namespace VelneTra.Tests
             data.Events.Add(new EventDto { Id = 40, Name = "Remote cup", AgeCategories = new System.Collections.Generic.List<AgeCategoryDto>() });
             data.Users.Add(new UserDto { Id = 41, FirstName = "Eva", LastName = "Nova", DateOfBirth = new DateTime(2011, 5, 6) });
             data.Users.Add(new UserDto { Id = 42, FirstName = "Eva", LastName = "Nova", DateOfBirth = new DateTime(2012, 5, 6) });
+            data.CombinedSortitionSystems.Add(DrawTests.EightInTwoGroups());
             string file = Path.Combine(Database.Folder, "remote.json");
             File.WriteAllText(file, System.Text.Json.JsonSerializer.Serialize(data));
             var server = new RemoteEvidenceServer(Port, file);
@@ -57,6 +58,20 @@ namespace VelneTra.Tests
                     Assert.Equal("Remote cup", facade.GetEvents().Single().Name);
                     Assert.Equal(new[] { 42 }, facade.GetUsers("Nov", "Eva", 2012).Select(u => u.Id));
                     Assert.Equal(0, facade.GetUser(99).ClubId);
+                });
+            }
+        }
+
+        [Fact]
+        public void CombinedSystemOnTheServer_IsReadWithItsRules()
+        {
+            using (var server = StartServer())
+            {
+                WithRemoteSettings(facade =>
+                {
+                    var system = facade.GetCombinedSortitionSystems().Single();
+                    Assert.Equal(4, system.SortitionRules["B"]);
+                    Assert.Equal(4, system.QualificationRules.Count);
                 });
             }
         }

@@ -848,7 +848,7 @@ namespace VelneTra.Server
             [Category] WHERE Persist = 1 and Deleted IS NULL;";
 
         public static string GetPersistWeightCategories = @"
-            SELECT WeightCategoryId, Name, Description, WeightFrom, WeightTo FROM 
+            SELECT WeightCategoryId, Name, Description, WeightFrom, WeightTo, CalendarId FROM 
             [WeightCategory] WHERE Persist = 1 and Deleted IS NULL;";
 
         /// <summary>

@@ -15,6 +15,7 @@ using VelneTra.Dto;
 using VelneTra.Context;
 using AppContext = VelneTra.Context.AppContext;
 using Sortition.Implementation;
+using Sortition.Implementation.RoundRobin;
 using Sortition.Implementation.SingleElimination;
 using Sortition.Model;
 using Sortition.Dto;
@@ -23,6 +24,7 @@ using Sortition.Implementation.Combined;
 using ZaldaRel.Sortition.Model;
 using ZaldaRel.Sortition.Interfaces;
 using ZaldaRel.Sortition.Implementation.Combined;
+using ZaldaRel.Sortition.Implementation.RoundRobin;
 using ZaldaRel.Sortition.Implementation.SingleElimination.Dto;
 using ZaldaRel.Sortition.Dto;
 using ZaldaRel.Sortition.Implementation;
@@ -950,7 +952,7 @@ namespace VelneTra.Server
 		/// Reads the child draws of a combined draw. Types CombinedRoundRobin1 and RoundRobin
 		/// become qualification draws. Any other type is taken as the final, and if there are
 		/// several such rows, the last one is kept. Each child gets ParentSortitionId, which
-		/// UpdateCombinedSortition relies on when it stores the children again.
+		/// UpdateCombinedSortition relies on when it stores the final again.
 		/// </summary>
 		private void LoadCombinedSortition(CombinedSortition combinedSortition)
 		{
@@ -981,6 +983,9 @@ namespace VelneTra.Server
 						sortition.Event = AppContext.GetInstance().CurrentEvent;
 						sortition.Name = SqlCeHelper.GetString( reader.GetString( 5 ) );
 						sortition.Closed = reader.GetValue( 9 ) == DBNull.Value ? (DateTime?)null : reader.GetDateTime( 9 );
+						// The groups are in the combined draw's categories, as the screen shows them.
+						sortition.AgeCategory = combinedSortition.AgeCategory;
+						sortition.WeightCategory = combinedSortition.WeightCategory;
 						LoadSortitionRounds( sortition );
 
 						if(sortition.SortitionType == SortitionType.CombinedRoundRobin || sortition.SortitionType == 
@@ -1016,8 +1021,10 @@ namespace VelneTra.Server
 			try
 			{
 				// All registrations of the event are read once, so every racer id in the fights is
-				// resolved in memory rather than by one query per fight.
-				IList<UserDto> registeredUsers = GetAllRegistered( sortition.Event.Id );
+				// resolved in memory rather than by one query per fight. A racer registered in two
+				// categories has two registrations: the one in the draw's categories comes first.
+				IList<UserDto> registeredUsers = GetAllRegistered( sortition.Event.Id ).OrderBy( u => sortition.WeightCategory != null &&
+					u.EventAgeCategoryId == sortition.AgeCategory.Id && u.EventWeightCategoryId == sortition.WeightCategory.Id ? 0 : 1 ).ToList();
 				IList<Tuple<Int32, Int32, Fight>> orderedFights = new List<Tuple<Int32, Int32, Fight>>();
 
 				SqlCeParameter sortitongIdParameter = new SqlCeParameter( "@SortitionId", SqlDbType.Int )
@@ -1071,7 +1078,7 @@ namespace VelneTra.Server
 				{
 
 					// Any exception while reading or building the rounds ends up here, for example
-					// a racer id that matches no registered user (Single throws). The stored draw
+					// a racer id that matches no registered user (First throws). The stored draw
 					// row and its fights are then deleted and nothing is rethrown, so the caller
 					// sees no error.
 					SqlCeHelper.ExecuteNonQuery( CONNECTION_STRING, CommandType.Text, SqlQueries.DeleteSortition,
@@ -1079,6 +1086,20 @@ namespace VelneTra.Server
 
 					SqlCeHelper.ExecuteNonQuery( CONNECTION_STRING, CommandType.Text, SqlQueries.DeleteSortitionFights,
 					                             paramArray );
+				}
+
+				// A stored round robin with results gets its Winners as AddResult computes them. A
+				// tied racer keeps the order stored for him when a manual correction set one.
+				RoundRobinSortition roundRobin = sortition as RoundRobinSortition;
+				if( roundRobin != null && orderedFights.Any( f => f.Item3.FightResult != null ) )
+				{
+					IList<WinnerOrderDto> winners = new RoundRobinResultCalculator( roundRobin ).GetResults().Results;
+					foreach( WinnerOrderDto winner in winners )
+					{
+						if( winner.NeedsManualOrdering && winner.Racer.Order.HasValue )
+							winner.Order = winner.Racer.Order.Value;
+					}
+					roundRobin.Winners = winners.OrderBy( w => w.Order ).ToList();
 				}
 			}
 			catch( Exception ex )
@@ -1136,8 +1157,8 @@ namespace VelneTra.Server
 
 		/// <summary>
 		/// Stored racer ids: -1 builds a new ReplacementRacer, -100 a new NullRacer, and 0 is an
-		/// empty slot (null). Any other id must match exactly one registration of the event; Single
-		/// throws when it matches none or several.
+		/// empty slot (null). Any other id takes the first registration of the event with that id;
+		/// First throws when it matches none.
 		/// </summary>
 		private UserDto GetFightUser(Int32 userId, IList<UserDto> registeredUsers)
 		{
@@ -1155,7 +1176,7 @@ namespace VelneTra.Server
 			}
 			else
 			{
-				UserDto user = registeredUsers.Where( u => u.Id == userId ).Single();
+				UserDto user = registeredUsers.Where( u => u.Id == userId ).First();
 				return user;
 			}
 		}
@@ -1434,9 +1455,10 @@ namespace VelneTra.Server
 
 		/// <summary>
 		/// Keeps the existing draw id. The parent's fights and rounds are removed, the parent row
-		/// is updated, and the qualification draws and the final are inserted as new rows with new
-		/// ids. The children must already carry ParentSortitionId, as set by LoadCombinedSortition
-		/// or InsertCombinedSortition, because it is not assigned here.
+		/// is updated, qualification draws not yet stored are inserted (stored ones keep their
+		/// rows, results and close), and the final is inserted as a new row with a new id. The
+		/// children must already carry ParentSortitionId, as set by LoadCombinedSortition or
+		/// InsertCombinedSortition, because it is not assigned here.
 		/// </summary>
 		private void UpdateCombinedSortition(SortitionInfo weightCategorySortition)
 		{
@@ -1494,7 +1516,8 @@ namespace VelneTra.Server
 
 				foreach( CombinedRoundRobinSortition sortition in combinedSortition.QualificationSortitions.Values )
 				{
-					InsertCombinedRoundRobinSortition( sortition );
+					if( sortition.Id == 0 )
+						InsertCombinedRoundRobinSortition( sortition );
 				}
 
 				InsertCombinedSESortition( combinedSortition.FinalSortition );

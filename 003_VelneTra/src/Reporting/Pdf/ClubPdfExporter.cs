@@ -55,7 +55,7 @@ namespace VelneTra.Reporting.Pdf
 				// The stream is created only when the caller passes none. The ref parameter hands
 				// it back so later calls reuse the same file.
 				if (outputStream == null)
-					outputStream = new FileStream(csvFilePath, FileMode.Append);
+					outputStream = new FileStream(csvFilePath, FileMode.Create);
 				bool createdNew = false;
 				if (doc == null)
 				{

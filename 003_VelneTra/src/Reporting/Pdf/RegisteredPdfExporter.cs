@@ -55,7 +55,7 @@ namespace VelneTra.Reporting.Pdf
                 // The stream is created only when the caller has none, so later calls keep writing
                 // to the first call's file.
                 if (outputStream == null)
-                    outputStream = new FileStream(reportPath, FileMode.Append);
+                    outputStream = new FileStream(reportPath, FileMode.Create);
                 bool newDocument = false;
                 if (doc == null)
                 {

@@ -12,8 +12,6 @@ namespace ZaldaRel.Sortition.Implementation.Combined
     /// </summary>
     public class CombinedRoundRobinSortition : RoundRobinSortition
     {
-        public int ParentSortitionId { get; set; }
-
         public int ParentSortitionSequence { get; set; }
 
         /// <summary>
