@@ -1,6 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 
+// The default style of KsContentControl is in this assembly's Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace JalmeLor
 {
     /// <summary>

@@ -72,6 +72,15 @@ namespace VelneTra
                 this.DialogResult = false;
                 this.Close();
             };
+
+            // The racer column shows the racer's name.
+            this.dataGrid_Results.AutoGeneratingColumn += (s, e) =>
+            {
+                if (e.PropertyName == "Racer")
+                {
+                    e.Column = new DataGridTextColumn { Header = e.Column.Header, Binding = new System.Windows.Data.Binding("Racer.Caption"), IsReadOnly = true };
+                }
+            };
         }
 
         private void LoadData()

@@ -57,9 +57,9 @@ namespace VelneTra
                     MessageBox.Show(AppLocalizationManager.GetString("MustEnterAnUserId"), AppLocalizationManager.GetString("Error"), MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
-                // A missing racer comes back empty, with Id set and no name.
+                // A missing racer comes back as an empty UserDto, with an empty name.
                 UserDto user = appContext.EvidenceFacade.GetUser(userId);
-                users = user == null || user.LastName == null ? new List<UserDto>() : new List<UserDto> { user };
+                users = user == null || string.IsNullOrEmpty(user.LastName) ? new List<UserDto>() : new List<UserDto> { user };
                 if (users.Count == 0)
                     MessageBox.Show(AppLocalizationManager.GetString("UserByIdNotFound"), AppLocalizationManager.GetString("Warning"), MessageBoxButton.OK, MessageBoxImage.Information);
             }

@@ -15,7 +15,8 @@ namespace VelneTra
         private object selectedItem;
 
         /// <summary>
-        /// Raised when the user picks an item; not when SelectedItem or SelectedValue is set.
+        /// Raised whenever the selection changes: when the user picks another item and when
+        /// SelectedItem or SelectedValue is set to another one.
         /// </summary>
         public event RoutedEventHandler ItemSelected;
 
@@ -35,8 +36,11 @@ namespace VelneTra
             get { return selectedItem; }
             set
             {
+                bool changed = !Equals(selectedItem, value);
                 selectedItem = value;
                 this.MarkSelected();
+                if (changed && ItemSelected != null)
+                    ItemSelected(this, new RoutedEventArgs());
             }
         }
 
@@ -59,12 +63,7 @@ namespace VelneTra
             foreach (object item in Items())
             {
                 var button = new ToggleButton { Content = Read(item, DisplayMemberPath), Tag = item, Margin = new Thickness(2), Padding = new Thickness(6, 2, 6, 2) };
-                button.Click += (s, e) =>
-                {
-                    this.SelectedItem = ((ToggleButton)s).Tag;
-                    if (ItemSelected != null)
-                        ItemSelected(this, new RoutedEventArgs());
-                };
+                button.Click += (s, e) => this.SelectedItem = ((ToggleButton)s).Tag;
                 PART_Items.Children.Add(button);
             }
             if (!Items().Contains(selectedItem))

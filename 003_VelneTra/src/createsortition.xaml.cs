@@ -124,6 +124,8 @@ namespace VelneTra
 				this.CurrentControl = null;
 				var model = this.DataContext as CreateSortitionModel;
 				var sortitionInfo = (SortitionInfo) PART_WeightCategories.SelectedItem;
+				// The late racer handlers work on the category shown.
+				model.CurrentSortitionInfo = sortitionInfo;
 				// The as-cast requires GetPossibleSortitions to return a
 				// List<SortitionConfiguration>; otherwise possible is null.
 				var possible = context.SortitionFactory.GetPossibleSortitions(sortitionInfo.LoggedInUsers) as List<SortitionConfiguration>;

@@ -77,6 +77,8 @@ public partial class FightResultLabel : UserControl, IComponentConnector {
 
             // Must run before lRacer and contextMenu are touched below, since it creates them.
             this.InitializeComponent();
+            // The menu items run this command, which hands the chosen item on as a result.
+            ((ResultRacerCommand)contextMenu.Resources["ResultCommand"]).FightResultChanged += ContextMenu_Click;
 
 			lRacer.Content = content;
 			if (name != null) {

@@ -80,6 +80,8 @@ public partial class FightResultTextBox : UserControl, IComponentConnector {
 			}
 
             this.InitializeComponent();
+            // The menu items run this command, which hands the chosen item on as a result.
+            ((ResultTypeCommand)contextMenu.Resources["ResultCommand"]).FightResultChanged += ContextMenu_Click;
             this.menu = menu;
             // Zero or negative width, height or font size keeps the default.
             if (width > 0) tbResult.Width = width;
