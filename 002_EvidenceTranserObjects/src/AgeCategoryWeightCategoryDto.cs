@@ -5,6 +5,7 @@ namespace EvidenceTranserObjects
     /// <summary>
     /// Links an age category to a weight category by their Ids.
     /// </summary>
+    [DataContract]
     public class AgeCategoryWeightCategoryDto : BaseDto
     {
         [DataMember]
