@@ -5,6 +5,7 @@ namespace EvidenceTranserObjects
     /// <summary>
     /// OrderFrom and OrderTo are nullable, so either end of the placing range may be left open.
     /// </summary>
+    [DataContract]
     public class CalendarDiplomaDto : BaseDto
     {
         [DataMember]
