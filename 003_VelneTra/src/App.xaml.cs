@@ -32,6 +32,8 @@ namespace VelneTra
 
         #endregion
 
+        private static Mutex mutex;
+
         #region Event Handling
 
         private void Application_Startup(object sender, StartupEventArgs e)
@@ -43,7 +45,7 @@ namespace VelneTra
             bool firstInstance;
             // initiallyOwned is true, and firstInstance comes back false when another process
             // already created a mutex with this name.
-            Mutex mutex = new Mutex(true, "SingleInstMutex", out firstInstance);
+            mutex = new Mutex(true, "SingleInstMutex", out firstInstance);
             if (!firstInstance)
             {
                 ILog log = LogManager.GetLogger("App");
