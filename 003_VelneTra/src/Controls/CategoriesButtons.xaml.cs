@@ -58,12 +58,11 @@ namespace VelneTra.Controls
             if (filteredCategories.Count==0)
                 return;
 
-            // The layout is one 180 px label column plus one 100 px column per weight category of
-            // the widest row. For example, a maximum of 4 children gives 5 columns.
-            int maxWeight = filteredCategories.Max(a => a.Children.Count);
+            // The layout is one 180 px label column plus one 100 px column per button of the
+            // widest row. For example, a maximum of 4 children and no age-level entry gives 5 columns.
             int rowsCount = filteredCategories.Count;
 
-            int colsCount = maxWeight;
+            int colsCount = filteredCategories.Max(a => a.Children.Count + (a.DataExtension != null && a.DataExtension.LoggedInUsers.Count > 0 ? 1 : 0));
             ColumnDefinition cd = new ColumnDefinition();
             cd.Width = new GridLength(180, GridUnitType.Pixel);
             gridButtons.ColumnDefinitions.Add(cd);
