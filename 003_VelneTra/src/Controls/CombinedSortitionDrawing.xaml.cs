@@ -230,9 +230,9 @@ namespace VelneTra.Controls
                 if (actualWidth == 0 || actualHeight == 0)
                     continue;
 
-                // The pixel size equals the rounded layout size, but at 100 DPI the bitmap's Width
-                // is pixels × 96 / 100. For example, 500 px gives a Width of 480.
-                RenderTargetBitmap rtb = new RenderTargetBitmap((int)Math.Round(actualWidth), (int)Math.Round(actualHeight), 100, 100, System.Windows.Media.PixelFormats.Default);
+                // The pixel size equals the rounded layout size, and at 96 DPI the bitmap's Width
+                // equals the pixel count. For example, 500 px gives a Width of 500.
+                RenderTargetBitmap rtb = new RenderTargetBitmap((int)Math.Round(actualWidth), (int)Math.Round(actualHeight), 96, 96, System.Windows.Media.PixelFormats.Default);
 
                 DrawingVisual drawingVisual = new DrawingVisual();
 
