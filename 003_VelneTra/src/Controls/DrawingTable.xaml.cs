@@ -130,7 +130,7 @@ namespace VelneTra.Controls
             {
                 if (racers.Count == 1)
                 {
-                    users = new List<UserDto>() { SingleUserTable };
+                    users = new List<UserDto>() { racers[0] };
                 }
                 else
                 {
@@ -246,10 +246,12 @@ namespace VelneTra.Controls
                         CreateLabel(0, 0, 20, true, System.Windows.VerticalAlignment.Center, VerticalAlignment.Center, HorizontalAlignment.Center, 1, countGrid, null, (++countFight).ToString());
                         for (int c = 0; c < users.Count; c++)
                         {
+                            if (!listUsersTable.ContainsKey(c))
+                                continue;
                             // Fights are matched to rows by UsersRegistrationId. A racer in the
                             // fight gets a wins cell and a points cell; every other row gets two
                             // gray blocks in this column.
-                            if (fight.Racer1.UsersRegistrationId == listUsersTable[c] || fight.Racer2.UsersRegistrationId == listUsersTable[c])
+                            if ((fight.Racer1 != null && fight.Racer1.UsersRegistrationId == listUsersTable[c]) || (fight.Racer2 != null && fight.Racer2.UsersRegistrationId == listUsersTable[c]))
                             {
                                 // Box names are "winner" or "points" followed by the row index c.
                                 // Both prefixes are six characters long, so Substring(6) elsewhere
@@ -501,6 +503,7 @@ namespace VelneTra.Controls
                 tb.VerticalContentAlignment = verticalContentAlignment;
                 tb.Height = height;
                 tb.Name = name;
+                tb.Text = text;
                 tb.TextChanged += new TextChangedEventHandler( tb_TextChangedPoints );
                 tb.Tag = tag;
                 tb.IsReadOnly = true;
