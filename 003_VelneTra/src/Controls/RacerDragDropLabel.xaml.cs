@@ -157,7 +157,8 @@ namespace VelneTra.Controls
                 LabelUserFightTag dragTag = (LabelUserFightTag)drag.Tag;
 
                 // A racer whose Id does not match Racer1 is always treated as Racer2.
-                sourceItem.FightRacerPosition = dragTag.Fight.Racer1.Id == dragTag.Racer.Id ? FightRacerPosition.Racer1 : FightRacerPosition.Racer2;
+                if (dragTag.Fight != null)
+                    sourceItem.FightRacerPosition = dragTag.Fight.Racer1.Id == dragTag.Racer.Id ? FightRacerPosition.Racer1 : FightRacerPosition.Racer2;
                 drag.Tag = new LabelUserFightTag(dragTag.Fight, new ReplacementRacer(), dragTag.Item);
                 ((LabelUserFightTag)drag.Tag).ChangeType = SortitionRacerChangeType.MoveToDrop;
 
@@ -238,8 +239,10 @@ namespace VelneTra.Controls
             if (((LabelUserFightTag)target.Tag).Item != null)
                 ((LabelUserFightTag)target.Tag).Item.UpdateItem(true);
 
-            // The event is raised only when a listener is attached, and it carries the copies
-            // taken before the swap.
+            savedSource = sourceItem.Copy();
+
+            // The event is raised only when a listener is attached, and it carries the source
+            // copy and the target copy taken before the swap.
             if (SortitionRacerChanged != null)
             {
                 RacerPositionChangedEventArgs args = new RacerPositionChangedEventArgs();
