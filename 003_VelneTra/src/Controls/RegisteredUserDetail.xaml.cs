@@ -408,9 +408,9 @@ namespace VelneTra.Controls
 
             // Looks the category up through the facade, not in possibleAgeCategories.
             AgeCategoryDto selectedAgeCategory = appContext.EvidenceFacade.GetAgeCategories().Where(c => c.Id == currentUser.EventAgeCategoryId).FirstOrDefault();
-            // Counts every weight class of the category, not only those filtered for the current
-            // event as in FillWeightCategories.
-            if (selectedAgeCategory != null && selectedAgeCategory.WeightCategories.Count > 0 && currentUser.EventWeightCategoryId == -1)
+            // Counts only the weight classes filtered for the current event, as in
+            // FillWeightCategories.
+            if (selectedAgeCategory != null && selectedAgeCategory.WeightCategories.Any(i => i.CalendarId == appContext.CurrentEventId.Value || i.CalendarId == 0) && currentUser.EventWeightCategoryId == -1)
             {
                 messages.Add(AppLocalizationManager.GetString("WeightCategoryMustBeFilled"));
                 result = false;
@@ -556,13 +556,14 @@ namespace VelneTra.Controls
             {
                 AgeCategoryDto selectedAgeCategory = selectionPanelAgeCategories.SelectedItem as AgeCategoryDto;
 
-                IList<WeightCategoryDto> weightCategoryDtos = selectedAgeCategory.WeightCategories;
+                int calendarId = appContext.CurrentEventId.Value;
+                IList<WeightCategoryDto> weightCategoryDtos = selectedAgeCategory.WeightCategories.Where(i => i.CalendarId == calendarId || i.CalendarId == 0).ToList();
                 foreach (WeightCategoryDto weightCategoryDto in weightCategoryDtos)
                 {
                     // The lower bound is exclusive, the upper bound inclusive, and 0 is open. With
                     // classes up to 30 and from 30 to 35, a weight of 30.0 lands in the first and
                     // 30.1 in the second. The first match in stored order wins, and this list is
-                    // neither filtered by event nor sorted.
+                    // filtered by event but not sorted.
                     if ((weightCategoryDto.WeightFrom < weight || weightCategoryDto.WeightFrom == 0) &&
                         (weightCategoryDto.WeightTo >= weight || weightCategoryDto.WeightTo == 0))
                     {
