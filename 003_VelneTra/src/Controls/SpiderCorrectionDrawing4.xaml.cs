@@ -157,6 +157,7 @@ namespace VelneTra.Controls
         {
             //Clear spider items.
             items.Clear();
+            canvasSpider.Children.Clear();
 
             //True, at the beginning we have to have same margins.
             canvasSpider.Margin = new Thickness(CANVAS_BORDER * zoom);
