@@ -618,9 +618,9 @@ namespace VelneTra.Controls
                      fightItem.Racer2.UsersRegistrationId == -1))
             {
                 // Only first-round items (deep 0) forward a racer here, and their ResultItem must
-                // be set. Racer1 advances only when Racer2's Id is -1. In every other case Racer2
-                // advances, including when Racer2 only has UsersRegistrationId -1.
-                if (deep == 0) ResultItem.UpdateRacer(fightItem.Racer2.Id == -1 ? fightItem.Racer1 : fightItem.Racer2, IsTopResultItem, string.Empty);
+                // be set. Racer1 advances when Racer2's Id or UsersRegistrationId is -1. In every
+                // other case Racer2 advances.
+                if (deep == 0) ResultItem.UpdateRacer(fightItem.Racer2.Id == -1 || fightItem.Racer2.UsersRegistrationId == -1 ? fightItem.Racer1 : fightItem.Racer2, IsTopResultItem, string.Empty);
             }
             else
             {
