@@ -91,6 +91,8 @@ namespace VelneTra.Controls
         public void Refresh()
         {
             FinalSortitionControl.Refresh();
+            // The refresh draws a new main spider, so its canvas replaces the old one for printing.
+            uiElements[uiElements.Count - 1] = FinalSortitionControl.SpiderMain.canvasSpider;
         }
 
         /// <summary>

@@ -67,8 +67,8 @@ namespace VelneTra.Controls
         }
 
         /// <summary>
-        /// A correction sortition has its FightRacerUpdated forwarded only if it already exists
-        /// when this constructor runs.
+        /// A correction sortition has its FightRacerUpdated forwarded, here if it already exists
+        /// and in Sortition_CorrectionSortitionChanged if it comes later.
         /// </summary>
         public SpidersMatch(EditMode editMode, SingleEliminationSortition sortition)
         {
@@ -99,6 +99,12 @@ namespace VelneTra.Controls
         public void Sortition_CorrectionSortitionChanged(object sender, EventArgs e)
         {
             SortitionResultHelper.AutomaticLoserHansokuMakePrime(this.Sortition);
+            var correction = ((SingleEliminationSortition)this.Sortition).CorrectionSortition;
+            if (correction != null)
+            {
+                correction.FightRacerUpdated -= this.Sortition_FightRacerUpdated;
+                correction.FightRacerUpdated += this.Sortition_FightRacerUpdated;
+            }
             this.CreateCorrectionSpider();
         }
 
@@ -139,6 +145,12 @@ namespace VelneTra.Controls
         public void Refresh()
         {
             this.canvasSpiders.Height = 850;
+            if (this.spiderMain != null)
+            {
+                this.spiderMain.SortitionRacerInserting -= this.SpiderMainOnSortitionRacerInserting;
+                this.spiderMain.SortitionRacerDeleted -= this.SpiderMainOnSortitionRacerDeleted;
+                this.canvasSpiders.Children.Remove(this.spiderMain);
+            }
             this.spiderMain = new SpiderDrawing(this.EditMode);
             this.spiderMain.Sortition = this.Sortition;
             this.spiderMain.SortitionRacerInserting += this.SpiderMainOnSortitionRacerInserting;
@@ -192,7 +204,7 @@ namespace VelneTra.Controls
 
         /// <summary>
         /// Any previous repair spider is removed first, so only one stays on the canvas. The canvas
-        /// height still grows on every call.
+        /// height is set from the main and repair spider heights.
         /// </summary>
         private void CreateCorrectionSpider()
         {
@@ -204,7 +216,7 @@ namespace VelneTra.Controls
             this.spiderRepair.Sortition = ((SingleEliminationSortition)this.Sortition).CorrectionSortition;
             this.spiderRepair.Refresh();
             this.canvasSpiders.Children.Add(this.spiderRepair);
-            this.canvasSpiders.Height = this.canvasSpiders.Height + this.spiderRepair.HeightSpider;
+            this.canvasSpiders.Height = 850 + this.spiderMainHeight + this.spiderRepair.HeightSpider;
             // Widens only when the repair spider plus the main item width and margin do not fit.
             if (this.canvasSpiders.Width < this.spiderRepair.WidthSpider + this.spiderMainWidth + 20)
                 this.canvasSpiders.Width = this.canvasSpiders.Width + this.spiderRepair.WidthSpider + this.spiderMainWidth + 20;
