@@ -340,7 +340,9 @@ namespace VelneTra
                 drawingTable.SortitionClosed += new EventHandler<ManualResultCorrectionArgs>(Sortition_SortitionClosed);
                 // Manual correction and order changes are raised by the round robin model itself,
                 // not by the table control.
+                sortitionRoundRobin.ManualResultCorrection -= new EventHandler<ManualResultCorrectionArgs>(PART_SortitionContent_ManualResultCorrection);
                 sortitionRoundRobin.ManualResultCorrection += new EventHandler<ManualResultCorrectionArgs>(PART_SortitionContent_ManualResultCorrection);
+                sortitionRoundRobin.AllOrdersChanged -= new EventHandler<ManualResultCorrectionArgs>(PART_SortitionContent_AllOrdersChanged);
                 sortitionRoundRobin.AllOrdersChanged += new EventHandler<ManualResultCorrectionArgs>(PART_SortitionContent_AllOrdersChanged);
                 CurrentControl = drawingTable;
             }
@@ -357,7 +359,9 @@ namespace VelneTra
                 drawingTable = new DrawingTable(editMode);
                 drawingTable.Sortition = sortition.Sortition;
                 drawingTable.SortitionClosed += new EventHandler<ManualResultCorrectionArgs>(Sortition_SortitionClosed);
+                ((MatchSortition)sortition.Sortition).AllOrdersChanged -= new EventHandler<ManualResultCorrectionArgs>(PART_SortitionContent_AllOrdersChanged);
                 ((MatchSortition)sortition.Sortition).AllOrdersChanged += new EventHandler<ManualResultCorrectionArgs>(PART_SortitionContent_AllOrdersChanged);
+                ((MatchSortition)sortition.Sortition).MatchAdded -= new EventHandler<EventArgs>(sortition_SortitionMatchAdded);
                 ((MatchSortition)sortition.Sortition).MatchAdded += new EventHandler<EventArgs>(sortition_SortitionMatchAdded);
                 CurrentControl = drawingTable;
             }
@@ -365,8 +369,10 @@ namespace VelneTra
             {
                 var combinedSortitionDrawing = new CombinedSortitionDrawing(editMode, sortition.Sortition);
                 combinedSortitionDrawing.OnFightResultChanged += new EventHandler<FightResultChangeEventArgs>(PART_SortitionContent_FightResultChanged);
+                ((CombinedSortition)sortition.Sortition).FinalSortition.FightResultChanged -= new EventHandler<FightResultChangeEventArgs>(PART_SortitionContent_FightResultChanged);
                 ((CombinedSortition)sortition.Sortition).FinalSortition.FightResultChanged += new EventHandler<FightResultChangeEventArgs>(PART_SortitionContent_FightResultChanged);
                 combinedSortitionDrawing.OnSortitionClosed += new EventHandler<ManualResultCorrectionArgs>(Sortition_SortitionClosed);
+                ((CombinedSortition)sortition.Sortition).SortitionFinalFilled -= new EventHandler<EventArgs>(sortition_SortitionFinalFilled);
                 ((CombinedSortition)sortition.Sortition).SortitionFinalFilled += new EventHandler<EventArgs>(sortition_SortitionFinalFilled);
                 CurrentControl = combinedSortitionDrawing;
             }
@@ -375,6 +381,7 @@ namespace VelneTra
             // This is hooked after CurrentControl is set, for every sortition type. A combined
             // sortition therefore reports through its control, its final and itself, all to the
             // same save handler.
+            CurrentControl.Sortition.FightResultChanged -= new EventHandler<FightResultChangeEventArgs>(PART_SortitionContent_FightResultChanged);
             CurrentControl.Sortition.FightResultChanged += new EventHandler<FightResultChangeEventArgs>(PART_SortitionContent_FightResultChanged);
             if(CurrentControl.Sortition is SingleEliminationSortition)
             {
@@ -383,7 +390,10 @@ namespace VelneTra
                 // its results would not reach the save handler, which maps them back to the
                 // parent.
                 if(temp.CorrectionSortition != null)
+                {
+                    temp.CorrectionSortition.FightResultChanged -= new EventHandler<FightResultChangeEventArgs>(PART_SortitionContent_FightResultChanged);
                     temp.CorrectionSortition.FightResultChanged += new EventHandler<FightResultChangeEventArgs>(PART_SortitionContent_FightResultChanged);
+                }
             }
         }
 
