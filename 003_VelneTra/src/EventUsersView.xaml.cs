@@ -80,8 +80,8 @@ namespace VelneTra
 
         /// <summary>
         /// Loads the competitor named by the scanned text. If the text cannot be parsed, an error
-        /// is shown and the view goes back to waiting for a scan. A failure while loading is
-        /// rethrown with a localized message and the original exception is discarded.
+        /// is shown and the view goes back to waiting for a scan. A failure while loading shows
+        /// a localized message, the original exception is discarded and the view waits for a scan.
         /// </summary>
         private void loadUserData(string userIdStr)
         {
@@ -111,7 +111,8 @@ namespace VelneTra
             }
             catch (Exception)
             {
-                throw new InvalidOperationException(AppLocalizationManager.GetString("UsersDetailLoadFailed"));
+                MessageBox.Show(AppLocalizationManager.GetString("UsersDetailLoadFailed"), AppLocalizationManager.GetString("Error"), MessageBoxButton.OK, MessageBoxImage.Error);
+                this.waitForQrCodeInput();
             }
         }
 
@@ -130,6 +131,7 @@ namespace VelneTra
         /// </summary>
         private void waitForQrCodeInput()
         {
+            this.txtQrInput.Clear();
             this.PART_Finish.Visibility = System.Windows.Visibility.Hidden;
             this.Overlay.Visibility = System.Windows.Visibility.Visible;
             this.txtQrInput.Focusable = true;
