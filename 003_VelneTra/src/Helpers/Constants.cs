@@ -8,6 +8,6 @@ namespace VelneTra.Helpers
         /// <summary>
         /// Date and time full format constant
         /// </summary>
-        public  const string FULL_DATE_FORMAT = "dd.MM.yyyy hh:mm:ss";
+        public  const string FULL_DATE_FORMAT = "dd.MM.yyyy HH:mm:ss";
     }
 }
