@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.ServiceModel;
 using System.Xml;
 using VelneTra.Context;
 using VelneTra.Dto;
@@ -47,7 +48,12 @@ namespace VelneTra.Helpers
             {
                 // Still null when CreateXml threw before the client was constructed.
                 if (exportResultsService != null)
-                    exportResultsService.Close();
+                {
+                    if (exportResultsService.State == CommunicationState.Faulted)
+                        exportResultsService.Abort();
+                    else
+                        exportResultsService.Close();
+                }
                 exportResultsService = null;
             }
         }
@@ -83,12 +89,12 @@ namespace VelneTra.Helpers
 
             // clubs
             var resultClubs = (XmlElement)root.AppendChild(xmlDoc.CreateElement("clubs"));
-            result = (XmlElement)resultClubs.AppendChild(xmlDoc.CreateElement("club"));
             // Anonymous types compare by property values, so Distinct drops repeated id-name
             // pairs; two users from one club yield one pair.
             var distinctClubs = sortitionInfo.LoggedInUsers.Select(l => new { id = l.ClubId , name = l.Club }).Distinct().ToList();
             foreach (var club in distinctClubs)
             {
+                result = (XmlElement)resultClubs.AppendChild(xmlDoc.CreateElement("club"));
                 result.AppendChild(xmlDoc.CreateElement("id")).InnerText = club.id.ToString();
                 result.AppendChild(xmlDoc.CreateElement("name")).InnerText = club.name;
             }
