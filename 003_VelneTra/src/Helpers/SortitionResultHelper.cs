@@ -103,13 +103,13 @@ namespace VelneTra.Helpers
                                 result.LoserPoints = 0;
                                 result.WinnerPoints = 100;
                                 result.FightId = f.Id;
-                                // The result is stored on the fight before AddResult. A failing
-                                // AddResult is swallowed, so the fight keeps its local result and
+                                // The result is stored on the fight only after AddResult succeeds.
+                                // A failing AddResult is swallowed, so the fight stays undecided and
                                 // the loop continues.
-                                f.FightResult = result;
                                 try
                                 {
-                                    sortition.AddResult(result);
+                                    el.CorrectionSortition.AddResult(result);
+                                    f.FightResult = result;
                                 }
                                 catch
                                 {
