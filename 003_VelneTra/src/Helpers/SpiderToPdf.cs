@@ -273,8 +273,8 @@ namespace VelneTra.Helpers
         /// </summary>
         public static void AppCombinedPageSpider(SortitionInfo info, ISortition sortition, iTextSharp.text.Document document, PdfWriter writer)
         {
-            // Every exception is swallowed, so a failure can leave a half-drawn page and the
-            // caller gets no signal.
+            // Any exception is passed on to the caller, which owns the document and must decide
+            // what to do with the half-drawn page.
             try
             {
                 BaseFont objBaseFont = BaseFont.CreateFont("Times-Roman", "Cp1250", BaseFont.EMBEDDED);
@@ -339,7 +339,7 @@ namespace VelneTra.Helpers
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
