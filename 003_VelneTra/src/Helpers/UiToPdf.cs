@@ -10,6 +10,7 @@ using System.Windows.Media.Imaging;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Printing;
+using System.Runtime.InteropServices;
 using VelneTra.Localization;
 using Size = System.Windows.Size;
 using Point = System.Windows.Point;
@@ -98,10 +99,11 @@ namespace VelneTra.Helpers
                         top = top + pageHeight;
                         // Moves the break up until a row is uniform enough, so a page does not end
                         // in the middle of a line of text.
-                        while (!IsRowGoodBreakingPoint(drawing, top))
+                        while (top > bottom && !IsRowGoodBreakingPoint(drawing, top))
                         {
                             top--;
                         }
+                        if (top == bottom) top = bottom + pageHeight;
                         var page = GeneratePageContent(drawing, bottom, top, doc.DocumentPaginator.PageSize.Width, doc.DocumentPaginator.PageSize.Height, capabilities, pageHeight);
                         // A zero-height slice ends the loop.
                         if (page == null)
@@ -149,15 +151,18 @@ namespace VelneTra.Helpers
 
             int height = (bottom - top);
             if (height == 0) return null;
-            if (height > PageHeight) height = pageHeight;
+            if (height > pageHeight) height = pageHeight;
             Bitmap bmp2 = bmp.Clone(new System.Drawing.Rectangle(0, top, bmp.Width, height), PixelFormat.Format32bppArgb);
+            IntPtr hBitmap = bmp2.GetHbitmap();
 
             Image img = new Image();
-            var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(bmp2.GetHbitmap(), IntPtr.Zero,
+            var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                                                                      Int32Rect.Empty,
                                                                      BitmapSizeOptions.FromWidthAndHeight(
                                                                          bmp.Width,
                                                                          height));
+            DeleteObject(hBitmap);
+            bmp2.Dispose();
             img.Source = bitmapSource;
             img.VerticalAlignment = VerticalAlignment.Top;
 
@@ -172,6 +177,9 @@ namespace VelneTra.Helpers
             img.Height = capabilities.PageImageableArea.ExtentHeight;
             return pageContent;
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// A row qualifies when its pixel spread is below the fixed threshold; a lower spread means
@@ -208,7 +216,7 @@ namespace VelneTra.Helpers
                 numberOfPixels++;
 
                 //convert the single pixel into a unique 32-bit value
-                Color c1 = Color.FromArgb(0, PtrFirstPixell[3], PtrFirstPixell[1], PtrFirstPixell[0]);
+                Color c1 = Color.FromArgb(0, PtrFirstPixell[2], PtrFirstPixell[1], PtrFirstPixell[0]);
                 int pixelCode = c1.ToArgb();
                 total = total + pixelCode;
 
@@ -216,7 +224,7 @@ namespace VelneTra.Helpers
                 squareTotal = squareTotal + Math.Pow(pixelCode - average, 2);
                 stdDeviation = Math.Sqrt(squareTotal / numberOfPixels);
 
-                PtrFirstPixell += 3;
+                PtrFirstPixell += 4;
             }
             bmp.UnlockBits(bitmapData);
             return stdDeviation;
