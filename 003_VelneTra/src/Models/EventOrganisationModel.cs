@@ -62,7 +62,7 @@ namespace VelneTra.Models
                 // A diploma with OrderTo 0 covers every place, so one is printed per winner.
                 // Otherwise the highest OrderTo sets the count.
                 if (CurrentWeightCategorySortition.Sortition.Event.Diplomas.Count(d => d.OrderTo.Value == 0) > 0) return CurrentWeightCategorySortition.Sortition.Winners.Count;
-                return CurrentWeightCategorySortition.Sortition.Event.Diplomas.Max(d => d.OrderTo.Value);
+                return CurrentWeightCategorySortition.Sortition.Event.Diplomas.Select(d => d.OrderTo.Value).DefaultIfEmpty().Max();
             }
         }
     }
