@@ -37,7 +37,7 @@ namespace VelneTra.Reporting.Pdf.Printing
             doc.PrinterName = dialogPrint.PrinterSettings.PrinterName;
 
             var document = doc.PrintDocument;
-            dialogPrint.Document = document;
+            document.PrinterSettings = dialogPrint.PrinterSettings;
             document.Print();
         }
 
