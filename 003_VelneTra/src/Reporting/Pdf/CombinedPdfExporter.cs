@@ -98,8 +98,8 @@ namespace VelneTra.Reporting.Pdf
 		}
 
 		/// <summary>
-		/// Writes into the caller's document with the caller's writer. The document must already be
-		/// open with that writer attached, since nothing here opens it.
+		/// Writes into the caller's document with the caller's writer, which must already be open
+		/// with that writer attached. Without a document, one is opened on name.pdf in the folder.
 		/// </summary>
 		public Document Export(string name, Document doc, ref FileStream outputStream, ref PdfWriter pdfWriter)
 		{
@@ -108,8 +108,11 @@ namespace VelneTra.Reporting.Pdf
 			{
 				if (doc == null)
 				{
+					outputStream = new FileStream(csvFilePath, FileMode.Create);
 					doc = new Document(PageSize.A4.Rotate());
 					doc.SetMargins(10, 10, 100, 10);
+					pdfWriter = PdfWriter.GetInstance(doc, outputStream);
+					doc.Open();
 				}
 
 				doc.NewPage();

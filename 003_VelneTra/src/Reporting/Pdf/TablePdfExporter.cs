@@ -91,8 +91,11 @@ namespace VelneTra.Reporting.Pdf
             {                
                 if (doc == null)
                 {                    
+                    outputStream = new FileStream(reportPath, FileMode.Create);
                     doc = new Document(PageSize.A4.Rotate());
                     doc.SetMargins(10f, 10f, 100, 10f);
+                    pdfWriter = PdfWriter.GetInstance(doc, outputStream);
+                    doc.Open();
                 }
 
                 IPdfExportHandler exporter;
