@@ -267,7 +267,7 @@ namespace VelneTra.Server
 
         public bool IsUserRegistered(int eventId, UserDto user)
         {
-            return baseDataFacade.IsUserRegistered(eventId, user);
+            return LocalServer.GetInstance().IsUserRegistered(eventId, user);
         }
 
         public void UpdateSettings(SettingDto setting)
