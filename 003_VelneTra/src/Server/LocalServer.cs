@@ -207,7 +207,14 @@ namespace VelneTra.Server
                     }
                 }
 
-                users = users2;
+                // Synchronization keeps only the year of birth, so the date is matched by its year.
+                users = new List<UserDto>(0);
+                foreach (UserDto user in users2)
+                {
+                    if ((string.IsNullOrEmpty(firstName) || (user.FirstName != null && user.FirstName.StartsWith(firstName, StringComparison.OrdinalIgnoreCase)))
+                        && (!dateOfBirth.HasValue || (user.DateOfBirth != null && user.DateOfBirth.Value.Year == dateOfBirth.Value.Year)))
+                        users.Add(user);
+                }
 
             }
             catch (Exception ex)
@@ -342,9 +349,8 @@ namespace VelneTra.Server
                         AgeCategoryDto category = new AgeCategoryDto();
                         category.Id = dr.GetInt32(0);
                         category.Name = dr.GetString(1);
-                        // Here Description is read with the typed getter, so a NULL description
-                        // throws and the whole event fails to load.
-                        category.Description = dr.GetString(2);
+                        // Description goes through the helper, so a NULL description is allowed.
+                        category.Description = Dao.SqlCeHelper.GetString(dr.GetValue(2));
                         category.AgeFrom = dr.GetInt32(3);
                         category.AgeTo = dr.GetInt32(4);
                         category.Gender = dr.GetString(5);
@@ -654,11 +660,11 @@ namespace VelneTra.Server
                 while (sqlDataReader.Read())
                 {
                     WeightCategoryDto weightCategory = new WeightCategoryDto();
-                    // Name and Description use typed getters and throw on NULL. Nothing is caught
-                    // here; GetEvent wraps the error.
+                    // Name uses a typed getter and throws on NULL; a NULL Description is allowed.
+                    // Nothing is caught here; GetEvent wraps the error.
                     weightCategory.Id = sqlDataReader.GetInt32(0);
                     weightCategory.Name = sqlDataReader.GetString(1);
-                    weightCategory.Description = sqlDataReader.GetString(2);
+                    weightCategory.Description = Dao.SqlCeHelper.GetString(sqlDataReader.GetValue(2));
                     weightCategory.WeightFrom = Dao.SqlCeHelper.GetInt32(sqlDataReader.GetValue(3));
                     weightCategory.WeightTo = Dao.SqlCeHelper.GetInt32(sqlDataReader.GetValue(4));
                     weightCategory.CalendarId = Dao.SqlCeHelper.GetInt32(sqlDataReader.GetValue(5));
