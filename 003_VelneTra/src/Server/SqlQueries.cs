@@ -1078,6 +1078,9 @@ namespace VelneTra.Server
                 ,[NeedsManualCorrection]
                 
             FROM [SortitionResult]
+            WHERE
+                [EventId] = @EventId AND 
+                [SortitionId] = @SortitionId
             ORDER BY [ResOrder] 
            
         ";
