@@ -112,6 +112,9 @@ namespace VelneTra
 
             //preparation
             senderAsBGW.ReportProgress(10, AppLocalizationManager.GetString("DatabaseBackupAndCleanUp"));
+            // A cancel is honoured only before the clean-up. Once the tables are cleared, the
+            // import runs to its end, so the kept categories above are written back.
+            if (senderAsBGW.CancellationPending) { e.Cancel = true; return; }
             // This runs outside the try, so a failure here leaves no finished or error mark on a
             // history record. The exception still reaches the completed handler.
             int syncId = syncDao.PrepareSynchronization();
