@@ -102,6 +102,7 @@ namespace Sortition.Dto
             newFightResult.Loser = Loser == null ? null : Loser.Copy();
             newFightResult.ResultType = ResultType;
             newFightResult.ResultLoserType = ResultLoserType;
+            newFightResult.Comment = Comment;
             newFightResult.WinnerPoints = WinnerPoints;
             newFightResult.LoserPoints = LoserPoints;
 
