@@ -413,9 +413,9 @@ namespace Sortition.Implementation.SingleElimination
         private void Initialize()
         {
             groups.Add("A", new FightGroup("A"));
-            groups.Add("B", new FightGroup("A"));
-            groups.Add("C", new FightGroup("A"));
-            groups.Add("D", new FightGroup("A"));
+            groups.Add("B", new FightGroup("B"));
+            groups.Add("C", new FightGroup("C"));
+            groups.Add("D", new FightGroup("D"));
         }
 
         #endregion
