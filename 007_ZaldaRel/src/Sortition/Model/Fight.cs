@@ -33,11 +33,8 @@ namespace Sortition.Model
 
         public override int GetHashCode()
         {
-            // Mixes in the default object hash, so fights that are Equal usually get different
-            // hash codes. Dictionary and HashSet lookups will therefore not treat them as the same
-            // key.
-            return base.GetHashCode()
-                   ^ this.Sequence;
+            // Uses only Sequence, so fights that are Equal get the same hash code.
+            return this.Sequence.GetHashCode();
         }
 
         public virtual Fight Copy()
