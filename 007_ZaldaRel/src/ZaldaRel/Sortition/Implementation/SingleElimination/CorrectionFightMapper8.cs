@@ -20,12 +20,12 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination
             map.Add(2, new Tuple<int, int>(7, 2));
             map.Add(3, new Tuple<int, int>(8, 1));
             map.Add(4, new Tuple<int, int>(8, 2));
-            // Keys 6 and 8 both point to fight 9 slot 2; reordering these entries leaves the
+            // Each key points to its own fight and slot; reordering these entries leaves the
             // dictionary unchanged.
             map.Add(6, new Tuple<int, int>(9, 2));
             map.Add(5, new Tuple<int, int>(10, 2));
             map.Add(7, new Tuple<int, int>(9, 1));
-            map.Add(8, new Tuple<int, int>(9, 2));
+            map.Add(8, new Tuple<int, int>(10, 1));
 
 
 
