@@ -14,13 +14,13 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
 
             list.Add(1, new List<int>() { 1, 17, 9, 25, 5, 21, 13, 29 });
             list.Add(2, new List<int>() { 2, 18, 10, 26, 6, 22, 14, 30 });
-            list.Add(3, new List<int>() { 3, 19, 11, 27, 7, 23, 15, 21 });
+            list.Add(3, new List<int>() { 3, 19, 11, 27, 7, 23, 15, 31 });
             list.Add(4, new List<int>() { 4, 20, 12, 28, 8, 24, 16, 32 });
 
             // Keys 5 to 8 mirror keys 4 to 1 with the two halves swapped. For example, key 4
             // begins 4,20,12,28 and key 5 begins 8,24,16,32.
             list.Add(5, new List<int>() { 8, 24, 16, 32, 4, 20, 12, 28 });
-            list.Add(6, new List<int>() { 7, 23, 15, 21, 3, 19, 11, 27 });
+            list.Add(6, new List<int>() { 7, 23, 15, 31, 3, 19, 11, 27 });
             list.Add(7, new List<int>() { 6, 22, 14, 30, 2, 18, 10, 26 });
             list.Add(8, new List<int>() { 5, 21, 13, 29, 1, 17, 9, 25 });
 
