@@ -13,22 +13,22 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
             var list = new Dictionary<int, IList<int>>();
 
             list.Add(1, new List<int>() { 1, 33, 17, 49, 9, 41, 25, 57, 5, 37, 21, 53, 13, 45, 29, 61 });
-            list.Add(2, new List<int>() { 2, 34, 18, 50, 10, 42, 26, 58, 6, 38, 22, 54, 14, 56, 30, 62 });
-            list.Add(3, new List<int>() { 3, 35, 19, 51, 11, 43, 27, 59, 7, 39, 23, 55, 15, 57, 31, 63 });
-            list.Add(4, new List<int>() { 4, 36, 20, 52, 12, 44, 28, 60, 8, 40, 24, 56, 16, 58, 32, 64 });
+            list.Add(2, new List<int>() { 2, 34, 18, 50, 10, 42, 26, 58, 6, 38, 22, 54, 14, 46, 30, 62 });
+            list.Add(3, new List<int>() { 3, 35, 19, 51, 11, 43, 27, 59, 7, 39, 23, 55, 15, 47, 31, 63 });
+            list.Add(4, new List<int>() { 4, 36, 20, 52, 12, 44, 28, 60, 8, 40, 24, 56, 16, 48, 32, 64 });
 
             // Keys 5 to 8 mirror keys 4 to 1 with the two halves swapped. For example, key 4
             // begins 4,36,20,52 and key 5 begins 8,40,24,56.
-            list.Add(5, new List<int>() { 8, 40, 24, 56, 16, 58, 32, 64, 4, 36, 20, 52, 12, 44, 28, 60 });
-            list.Add(6, new List<int>() { 7, 39, 23, 55, 15, 57, 31, 63, 3, 35, 19, 51, 11, 43, 27, 59 });
-            list.Add(7, new List<int>() { 6, 38, 22, 54, 14, 56, 30, 62, 2, 34, 18, 50, 10, 42, 26, 58 });
+            list.Add(5, new List<int>() { 8, 40, 24, 56, 16, 48, 32, 64, 4, 36, 20, 52, 12, 44, 28, 60 });
+            list.Add(6, new List<int>() { 7, 39, 23, 55, 15, 47, 31, 63, 3, 35, 19, 51, 11, 43, 27, 59 });
+            list.Add(7, new List<int>() { 6, 38, 22, 54, 14, 46, 30, 62, 2, 34, 18, 50, 10, 42, 26, 58 });
             list.Add(8, new List<int>() { 5, 37, 21, 53, 13, 45, 29, 61, 1, 33, 17, 49, 9, 41, 25, 57 });
 
             return list;
         }
 
         /// <summary>
-        /// Each group holds eight position pairs. In most pairs the second position is 32 above the
+        /// Each group holds eight position pairs. In every pair the second position is 32 above the
         /// first, as in (1,33).
         /// </summary>
         private static Dictionary<string, IList<Tuple<int, int>>> CreateGroups()
@@ -38,7 +38,7 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
             groups.Add("A", new List<Tuple<int, int>>()
                 {
                     new Tuple<int, int>(1, 33), 
-                    new Tuple<int, int>(17, 48),
+                    new Tuple<int, int>(17, 49),
                     new Tuple<int, int>(9, 41),
                     new Tuple<int, int>(25, 57),
                     new Tuple<int, int>(5, 37), 
@@ -54,7 +54,7 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
                     new Tuple<int, int>(27, 59),
                     new Tuple<int, int>(7, 39), 
                     new Tuple<int, int>(23, 55),
-                    new Tuple<int, int>(15, 57),
+                    new Tuple<int, int>(15, 47),
                     new Tuple<int, int>(31, 63)
                 });
             groups.Add("C", new List<Tuple<int, int>>()
@@ -65,7 +65,7 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
                     new Tuple<int, int>(26, 58),
                     new Tuple<int, int>(6, 38), 
                     new Tuple<int, int>(22, 54),
-                    new Tuple<int, int>(14, 56),
+                    new Tuple<int, int>(14, 46),
                     new Tuple<int, int>(30, 62)
                 });
             groups.Add("D", new List<Tuple<int, int>>()
@@ -76,7 +76,7 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
                     new Tuple<int, int>(28, 60),
                     new Tuple<int, int>(8, 40), 
                     new Tuple<int, int>(24, 56),
-                    new Tuple<int, int>(16, 58),
+                    new Tuple<int, int>(16, 48),
                     new Tuple<int, int>(32, 64)
                 });
 
