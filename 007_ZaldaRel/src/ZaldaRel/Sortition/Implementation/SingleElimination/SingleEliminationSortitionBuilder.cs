@@ -113,8 +113,9 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination {
         /// </summary>
         public void FillUsers() {
             // A single racer with a positive SortitionNumber switches the whole draw to the seeded
-            // strategy.
-            bool isSeeded = racers.Where(r => r.SortitionNumber > 0).ToList().Count > 0;
+            // strategy. A 4-place bracket has no seed mapping, so its racers are always placed as
+            // unseeded.
+            bool isSeeded = racers.Where(r => r.SortitionNumber > 0).ToList().Count > 0 && !(sortition is SingleEliminationSortition4);
 
             IFillRacerStrategy strategy;
             if (isSeeded) {
