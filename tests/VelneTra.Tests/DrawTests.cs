@@ -352,6 +352,26 @@ namespace VelneTra.Tests
             }
         }
 
+        [Theory]
+        [InlineData(4, 1)]
+        [InlineData(32, 4)]
+        [InlineData(64, 4)]
+        public void SingleElimination_SeededRacersArePlacedEachInItsOwnQuarter(int count, int seeds)
+        {
+            for (int attempt = 0; attempt < 50; attempt++)
+            {
+                var racers = Racers(count);
+                for (int seed = 1; seed <= seeds; seed++)
+                    racers[count - seed].SortitionNumber = seed;
+                var draw = (SingleEliminationSortition)Factory().CreateSortitionByType(racers, SortitionType.SingleElimination, new Dictionary<string, object>());
+
+                Assert.Equal(Enumerable.Range(1, count), FirstRound(draw).Select(r => r.Id).OrderBy(i => i));
+                var fights = draw.Rounds[0].Fights;
+                var quarters = fights.Where(f => f.Racer1.SortitionNumber > 0 || f.Racer2.SortitionNumber > 0).Select(f => fights.IndexOf(f) * 4 / fights.Count);
+                Assert.Equal(seeds, quarters.Distinct().Count());
+            }
+        }
+
         [Fact]
         public void SingleElimination_NotSeededClubmatesAreKeptApartInRoundOne()
         {

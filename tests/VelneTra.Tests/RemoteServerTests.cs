@@ -51,6 +51,7 @@ namespace VelneTra.Tests
         [Fact]
         public void RunningServer_IsPickedAndAnswersReads()
         {
+            var racer = DataLayerTests.Registration(60, DataLayerTests.LightId);
             using (StartServer())
             {
                 WithRemoteSettings(facade =>
@@ -58,6 +59,9 @@ namespace VelneTra.Tests
                     Assert.Equal("Remote cup", facade.GetEvents().Single().Name);
                     Assert.Equal(new[] { 42 }, facade.GetUsers("Nov", "Eva", 2012).Select(u => u.Id));
                     Assert.Equal(0, facade.GetUser(99).ClubId);
+                    // A registration made here is kept locally, so the check finds it.
+                    facade.SaveUser(DataLayerTests.EventId, racer);
+                    Assert.True(facade.IsUserRegistered(DataLayerTests.EventId, racer));
                 });
             }
         }

@@ -67,6 +67,8 @@ namespace VelneTra.Tests
             var draw = DrawStorageTests.Create(info, SortitionType.RoundRobin);
             foreach (var fight in draw.Fights)
                 draw.AddResult(DrawTests.Result(fight));
+            info.LoggedInUsers[0].ClubId = 6;
+            info.LoggedInUsers[0].Club = "Slavia";
             int port = TestSettings.FreePort();
             string message;
             using (ServicesAt(port))
@@ -76,6 +78,7 @@ namespace VelneTra.Tests
                     Assert.True(ResultExporter.Export(info, out message));
                     var document = System.Xml.Linq.XDocument.Parse(server.ExportedResults.Single());
                     Assert.Equal(draw.Id.ToString(), document.Root.Element("sortition").Element("id").Value);
+                    Assert.Equal(new[] { "Slavia", "Sokol" }, document.Root.Element("clubs").Elements("club").Select(c => c.Element("name").Value));
                     Assert.Equal(3, document.Root.Element("fights").Elements("fight").Count(f => f.Element("winner") != null));
                 }
                 // No service answers any more.
@@ -89,13 +92,14 @@ namespace VelneTra.Tests
         {
             var data = new EvidenceData();
             data.Events.Add(new EventDto { Id = 70, Name = "Synced cup", DateFrom = new DateTime(2026, 6, 1) });
-            data.AgeCategories.Add(new AgeCategoryDto { Id = 71, Name = "Seniors", AgeFrom = 18, AgeTo = 99, Gender = "F" });
-            data.WeightCategories.Add(new WeightCategoryDto { Id = 72, Name = "-70 kg", WeightFrom = 0, WeightTo = 70 });
+            data.AgeCategories.Add(new AgeCategoryDto { Id = 71, Name = "Seniors", Description = null, AgeFrom = 18, AgeTo = 99, Gender = "F" });
+            data.WeightCategories.Add(new WeightCategoryDto { Id = 72, Name = "-70 kg", Description = null, WeightFrom = 0, WeightTo = 70 });
             data.CalendarCategories.Add(new CalendarCategoryDto { Id = 73, CalendarId = 70, CategoryId = 71 });
             data.CategoryWeightCategories.Add(new AgeCategoryWeightCategoryDto { Id = 74, AgeCategoryId = 71, WeightCategoryId = 72 });
             data.Clubs.Add(new ClubDto { Id = 75, Name = "Slavia" });
             data.Locations.Add(new LocationDto { Id = 76, Name = "Praha" });
             data.Users.Add(new UserDto { Id = 77, FirstName = "Jana", LastName = "Mala", DateOfBirth = new DateTime(1990, 7, 8), Gender = "F", ClubId = 75 });
+            data.Users.Add(new UserDto { Id = 78, FirstName = "Petra", LastName = "Nova", Gender = "F", ClubId = 75 });
 
             int port = TestSettings.FreePort();
             string folder = (string)AppDomain.CurrentDomain.GetData("DataDirectory");
@@ -131,6 +135,7 @@ namespace VelneTra.Tests
                     var user = facade.GetUser(77);
                     Assert.Equal("Slavia", user.Club);
                     Assert.Equal(new DateTime(1990, 1, 1), user.DateOfBirth);
+                    Assert.Null(facade.GetUser(78).DateOfBirth);
                     Assert.Equal("F", facade.GetSynchronizationInfos().Single().Result);
                 }
                 finally
