@@ -361,9 +361,9 @@ namespace VelneTra
                     if(ageCategory == null && weightCategory == null)
                         registeredUsersList = appContext.EvidenceFacade.GetAllRegistered(appContext.CurrentEvent.Id);
                     else if (weightCategory == null)
-                        registeredUsersList = ((IEvidenceUpdateDataFacade)appContext.EvidenceFacade).GetRegistered(appContext.CurrentEvent.Id, ageCategory.Id);
+                        registeredUsersList = appContext.EvidenceFacade.GetRegistered(appContext.CurrentEvent.Id, ageCategory.Id);
                     else
-                        registeredUsersList = ((IEvidenceUpdateDataFacade)appContext.EvidenceFacade).GetRegistered(appContext.CurrentEvent.Id, ageCategory.Id, weightCategory.Id);
+                        registeredUsersList = appContext.EvidenceFacade.GetRegistered(appContext.CurrentEvent.Id, ageCategory.Id, weightCategory.Id);
 
                     CsvRaceWriter.Export(registeredUsersList, filename);
 
@@ -1009,7 +1009,7 @@ namespace VelneTra
             int idAgeCateg = userDto.EventAgeCategoryId;
             int idWeigCateg = userDto.EventWeightCategoryId;
 
-            ((IEvidenceUpdateDataFacade)AppContext.GetInstance().EvidenceFacade).DeleteSortition(idCalendar, idAgeCateg, idWeigCateg);
+            AppContext.GetInstance().EvidenceFacade.DeleteSortition(idCalendar, idAgeCateg, idWeigCateg);
         }
         #endregion
     }

@@ -305,7 +305,7 @@ namespace VelneTra
                     context.EvidenceFacade.GetSortition(context.CurrentEvent.Id,
                     sortition.ParentAgeCategory.Id, sortition.Id);
                 if (sortitionEntity != null)
-                    sortition.Sortition = (global::Sortition.ISortition) sortitionEntity;
+                    sortition.Sortition = sortitionEntity;
                 else
                 {
                     var configurations = context.SortitionFactory.GetPossibleSortitions(sortition.LoggedInUsers);
@@ -424,16 +424,16 @@ namespace VelneTra
             // the dialog. Other statuses save nothing.
             if(e.Status == SortitionStatusEnum.ManualResultCorrectionNecessary)
             {
-                ManualResultCorrection manualCorrection = new ManualResultCorrection(e.Sortition as global::Sortition.ISortition);
+                ManualResultCorrection manualCorrection = new ManualResultCorrection(e.Sortition);
                 manualCorrection.Owner = this.MainWindow;
                 bool? result = manualCorrection.ShowDialog();
                 AppContext context = AppContext.GetInstance();
-                context.EvidenceFacade.SaveSortitionResults((ISortition) e.Sortition);
+                context.EvidenceFacade.SaveSortitionResults(e.Sortition);
             }
             else if(e.Status == SortitionStatusEnum.Finshed)
             {
                 AppContext context = AppContext.GetInstance();
-                context.EvidenceFacade.SaveSortitionResults((ISortition) e.Sortition);
+                context.EvidenceFacade.SaveSortitionResults(e.Sortition);
             }
         }
 

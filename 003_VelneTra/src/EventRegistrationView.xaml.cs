@@ -115,7 +115,7 @@ namespace VelneTra
 
                                            EventUsersView eventUsersView = new EventUsersView();
 
-                                           ((ContentControl)MainWindow.MainContent).Content =
+                                           MainWindow.MainContent.Content =
                                                eventUsersView;
                                        });
         }
@@ -136,7 +136,7 @@ namespace VelneTra
                                           appContext.ManualRegistration = false;
                                            EventUsersView eventUsersView = new EventUsersView();
 
-                                           ((ContentControl)MainWindow.MainContent).Content =
+                                           MainWindow.MainContent.Content =
                                                eventUsersView;
 
                                        });
@@ -149,7 +149,7 @@ namespace VelneTra
                                        {
                                            EventDetail eventDetail = new EventDetail();
 
-                                           ((ContentControl)MainWindow.MainContent).Content =
+                                           MainWindow.MainContent.Content =
                                                eventDetail;
                                        });
         }
@@ -193,7 +193,7 @@ namespace VelneTra
                                            // page.
                                            updateView.ReturnPage = this;
 
-                                           ((ContentControl)MainWindow.MainContent).Content =
+                                           MainWindow.MainContent.Content =
                                               updateView;
                                        });
         }

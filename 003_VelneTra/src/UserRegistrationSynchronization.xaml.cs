@@ -100,7 +100,7 @@ namespace VelneTra
                         // Decimal division avoids integer truncation to 0. For example, with 3
                         // people: 1/3 → 33, 2/3 → 66.67 → 67, 3/3 → 100.
                         worker.ReportProgress(
-                            (int)Math.Round(((decimal)itemCount / (decimal)count * 100), MidpointRounding.AwayFromZero),
+                            (int)Math.Round((itemCount / (decimal)count * 100), MidpointRounding.AwayFromZero),
                             string.Format(AppLocalizationManager.GetString("UserImportMessage"), user.LastName,
                                           user.FirstName, user.DateOfBirth.ToString()));
                         appContext.EvidenceFacade.SaveUser(appContext.CurrentEvent.Id, user);
@@ -108,7 +108,7 @@ namespace VelneTra
                     else
                     {
                         worker.ReportProgress(
-                            (int)Math.Round(((decimal)itemCount / (decimal)count * 100), MidpointRounding.AwayFromZero),
+                            (int)Math.Round((itemCount / (decimal)count * 100), MidpointRounding.AwayFromZero),
                             String.Format(AppLocalizationManager.GetString("UserImportSkipMessge"),
                                           user.LastName, user.FirstName, user.DateOfBirth.ToString()));
                     }

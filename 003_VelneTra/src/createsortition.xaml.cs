@@ -436,7 +436,7 @@ namespace VelneTra
 		private void DrawingSpiderOnSortitionRacerInserting(object sender, SortitionRacerInsertingEventArgs sortitionRacerInsertingEventArgs)
 		{
 			var dialog = new NewUserDialog(sortitionRacerInsertingEventArgs.AgeCategory);
-			dialog.Owner = (Window)MainWindow;
+			dialog.Owner = MainWindow;
 			dialog.ShowDialog();
 			sortitionRacerInsertingEventArgs.Racer = dialog.Racer;
 		}
@@ -444,7 +444,7 @@ namespace VelneTra
 		private void TableDrawingOnSortitionRacerInserting(object sender, SortitionRacerInsertingEventArgs sortitionRacerInsertingEventArgs)
 		{
 			var dialog = new NewUserDialog(sortitionRacerInsertingEventArgs.AgeCategory);
-			dialog.Owner = (Window)MainWindow;
+			dialog.Owner = MainWindow;
 			dialog.ShowDialog();
 
 			// A cancelled dialog leaves Racer null: nothing is saved and the event args keep no
@@ -631,7 +631,7 @@ namespace VelneTra
 			if (sortitionInfo == null) return;
 
 			var pdfDialog = new PrintOutputDialog();
-			pdfDialog.Owner = (Window)MainWindow;
+			pdfDialog.Owner = MainWindow;
 			pdfDialog.ShowDialog();
 
 			if (pdfDialog.DialogResult == false)
@@ -764,13 +764,13 @@ namespace VelneTra
 			
 			
 			selectPrintCategories.DataContext = new SelectPrintCategoriesModel(model.SortitionInfoList);
-			selectPrintCategories.Owner = (Window)MainWindow;
+			selectPrintCategories.Owner = MainWindow;
 
 			var selectResult = selectPrintCategories.ShowDialog();
 			if (!selectResult.HasValue || !selectResult.Value)  return;
 
 			var pdfDialog = new PrintOutputDialog();
-			pdfDialog.Owner = (Window)MainWindow;
+			pdfDialog.Owner = MainWindow;
 			pdfDialog.ShowDialog();
 
 			if (pdfDialog.DialogResult == false)
@@ -901,7 +901,7 @@ namespace VelneTra
 
 			SelectClubsPrint selectPrintClubs = new SelectClubsPrint();
 			selectPrintClubs.DataContext = new SelectPrintClubsModel(allClubs.Values.ToList());
-			selectPrintClubs.Owner = (Window)MainWindow;
+			selectPrintClubs.Owner = MainWindow;
 
 			var selectResult = selectPrintClubs.ShowDialog();
 			if (!selectResult.HasValue || !selectResult.Value) return;
@@ -910,7 +910,7 @@ namespace VelneTra
 			List<PrintClubDto> printedClubDto = selectPrintClubs.printedClubDto;
 
 			var pdfDialog = new PrintOutputDialog();
-			pdfDialog.Owner = (Window)MainWindow;
+			pdfDialog.Owner = MainWindow;
 			pdfDialog.ShowDialog();
 
 			if (pdfDialog.DialogResult == false)

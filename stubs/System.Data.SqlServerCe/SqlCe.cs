@@ -212,7 +212,7 @@ namespace System.Data.SqlServerCe
                 return value;
             if (type == typeof(object))
                 // An expression such as MAX(id) has no declared type; SQL Server Compact gives an int.
-                return value is long l && l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : value;
+                return value is long l && l >= int.MinValue && l <= int.MaxValue ? (int)l : value;
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 

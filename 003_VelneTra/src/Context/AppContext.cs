@@ -85,7 +85,7 @@ namespace VelneTra.Context
             get
             {
                 // Null while no event is selected.
-                return CurrentEvent == null ? null : (int?)CurrentEvent.Id;
+                return CurrentEvent == null ? null : CurrentEvent.Id;
             }
         }
        

@@ -213,9 +213,9 @@ namespace VelneTra.Controls
                         int remains = 0;
                         foreach (var qsort in ((CombinedSortition)wc.Sortition).QualificationSortitions.Keys)
                         {
-                            remains += ((AbstractSortition) ((CombinedSortition) wc.Sortition).QualificationSortitions[qsort]).Fights.Count(f => !f.Finished);
+                            remains += ((CombinedSortition)wc.Sortition).QualificationSortitions[qsort].Fights.Count(f => !f.Finished);
                         }
-                        remains += ((AbstractSortition) ((CombinedSortition) wc.Sortition).FinalSortition).Fights.Count(f => !f.Finished);
+                        remains += ((CombinedSortition)wc.Sortition).FinalSortition.Fights.Count(f => !f.Finished);
 
                         btn.ToolTip = wc.Sortition.Status == SortitionStatusEnum.Finshed ? Localization.AppLocalizationManager.GetString("Finished") : string.Format(Localization.AppLocalizationManager.GetString("RemainsMatches"), remains);
                     }

@@ -265,7 +265,7 @@ namespace VelneTra.Controls
                                 // 10 gives "10". The formatting here and decimal.TryParse in the
                                 // sums both use the current culture, so the text reads back as the
                                 // same value.
-                                tb = CreateTextBox(cellHight - 2, cellHight - 2, 18, false, VerticalAlignment.Center, VerticalAlignment.Center, HorizontalAlignment.Center, (c + 1) * 2 + 1, countGrid, fight, "points" + c.ToString(), new TextChangedEventHandler(tb_TextChangedPoints), (fight.FightResult == null) ? string.Empty : ((points > (decimal)pointsInt) ? points.ToString("F1") : pointsInt.ToString()), true);
+                                tb = CreateTextBox(cellHight - 2, cellHight - 2, 18, false, VerticalAlignment.Center, VerticalAlignment.Center, HorizontalAlignment.Center, (c + 1) * 2 + 1, countGrid, fight, "points" + c.ToString(), new TextChangedEventHandler(tb_TextChangedPoints), (fight.FightResult == null) ? string.Empty : ((points > pointsInt) ? points.ToString("F1") : pointsInt.ToString()), true);
                                 AddTextBoxToDictionary(ref tb, ref listTextBoxPoints, c);
                             }
                             else

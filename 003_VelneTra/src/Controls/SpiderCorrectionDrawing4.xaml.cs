@@ -297,14 +297,14 @@ namespace VelneTra.Controls
                         // as many items as spiders.
                         if (key >= itemKey - 3 && ((SingleEliminationSortition)this.Sortition).UseRepassage && ((SingleEliminationSortition)this.Sortition).CorrectionSortition == null)
                         {
-                            spider.ResultItem = resultSpiders[i] as SpiderDrawingItem;
+                            spider.ResultItem = resultSpiders[i];
                             if (key == itemKey - 3) spider.IsTopResultItem = true;
                         }
                         else
                         {
                             // Items 2k and 2k + 1 feed item k, and the even one is the top entry.
                             // Example: 0 and 1 feed 0, and 2 and 3 feed 1.
-                            spider.ResultItem = resultSpiders[i / 2] as SpiderDrawingItem;
+                            spider.ResultItem = resultSpiders[i / 2];
                             spider.IsTopResultItem = (i % 2 == 0);
                         }
                             // Checks run only after ResultItem is assigned. Items of the highest

@@ -124,7 +124,7 @@ namespace VelneTra.Dao
 
         public static DateTime? GetDateTimeOrNull(object value)
         {
-            return value == null || value == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(value);
+            return value == null || value == DBNull.Value ? null : Convert.ToDateTime(value);
         }
 
         public static decimal GetDecimal(object value)

@@ -313,7 +313,7 @@ namespace VelneTra.Dao
                 row.Add(new Tuple<string, object>("LastName", user.LastName));
                 // Only the birth year is kept, as 1 January of that year. For example, 2005-08-17
                 // is stored as 2005-01-01. A missing DateOfBirth is stored as a database null.
-                row.Add(new Tuple<string, object>("BornDate", user.DateOfBirth == null ? (object) DBNull.Value : new DateTime(((DateTime) user.DateOfBirth).Year, 1,1    )));
+                row.Add(new Tuple<string, object>("BornDate", user.DateOfBirth == null ? DBNull.Value : new DateTime(((DateTime) user.DateOfBirth).Year, 1,1    )));
                 row.Add(new Tuple<string, object>("Gender", user.Gender));
                 row.Add(new Tuple<string, object>("ClubId", user.ClubId));
                 // Every synced user is stored as active. BornIdentificationNumber, City and Street

@@ -59,7 +59,7 @@ namespace VelneTra.Helpers
                 if (el.CorrectionSortition == null)
                     return;
                 List<int> loosers = new List<int>();
-                foreach (var r in ((AbstractSortition)el).Rounds)
+                foreach (var r in el.Rounds)
                 {
                     foreach (var f in r.Fights)
                     {
@@ -70,7 +70,7 @@ namespace VelneTra.Helpers
                     }
                 }
                
-                foreach (var r in ((AbstractSortition)el.CorrectionSortition).Rounds)
+                foreach (var r in el.CorrectionSortition.Rounds)
                 {
                     foreach (var f in r.Fights)
                     {

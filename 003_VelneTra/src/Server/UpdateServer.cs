@@ -685,7 +685,7 @@ namespace VelneTra.Server
 					{
 						String typeCode = reader.GetString( 4 );
 
-						playingSystemId = reader.GetValue( 6 ) == DBNull.Value ? (Int32?)null : reader.GetInt32( 6 );
+						playingSystemId = reader.GetValue( 6 ) == DBNull.Value ? null : reader.GetInt32( 6 );
 						combinedSortitionSystemEncoded = reader.GetValue( 8 ) == DBNull.Value ? null : reader.GetString( 8 );
 
 						if( !String.IsNullOrEmpty( combinedSortitionSystemEncoded ) )
@@ -693,7 +693,7 @@ namespace VelneTra.Server
 							singleEliminationJsonDto = JsonSerializer.DeserializeFromString
 								<SingleEliminationJsonDto>( combinedSortitionSystemEncoded );
 						}
-						combSortitionId = reader.GetValue( 7 ) == DBNull.Value ? (Int32?)null : reader.GetInt32( 7 );
+						combSortitionId = reader.GetValue( 7 ) == DBNull.Value ? null : reader.GetInt32( 7 );
 						// The factory gets the decoded bracket when column 8 holds JSON.
 						// Single-elimination brackets come only from this JSON, because
 						// LoadSortitionRounds returns at once for them.
@@ -703,7 +703,7 @@ namespace VelneTra.Server
 						// A category id of 0 means no category and leaves the property null.
 						sortition.AgeCategory = ageCategoryId == 0 ? null : AppContext.GetInstance().EvidenceFacade.GetAgeCategory( ageCategoryId );
 						sortition.WeightCategory = weightCategoryId == 0 ? null : AppContext.GetInstance().EvidenceFacade.GetWeightCategory( weightCategoryId );
-						sortition.Closed = reader.GetValue( 9 ) == DBNull.Value ? (DateTime?)null : reader.GetDateTime( 9 );
+						sortition.Closed = reader.GetValue( 9 ) == DBNull.Value ? null : reader.GetDateTime( 9 );
 						if (sortition.SortitionType != SortitionType.Combined)
 						{
 							// Round rows are read here while this reader is still open. Combined
@@ -890,7 +890,7 @@ namespace VelneTra.Server
 					sortition.Event = AppContext.GetInstance().CurrentEvent;
 					sortition.AgeCategory = new AgeCategoryDto() { Id = 0 };
 					sortition.WeightCategory = new WeightCategoryDto() { Id = 0 };
-					sortition.Closed = reader.GetValue(9) == DBNull.Value ? (DateTime?)null : reader.GetDateTime(9);
+					sortition.Closed = reader.GetValue(9) == DBNull.Value ? null : reader.GetDateTime(9);
 					if (sortition.SortitionType != SortitionType.Combined)
 					{
 						LoadSortitionRounds(sortition);
@@ -982,7 +982,7 @@ namespace VelneTra.Server
 						sortition.ParentSortitionId = combinedSortition.Id;
 						sortition.Event = AppContext.GetInstance().CurrentEvent;
 						sortition.Name = SqlCeHelper.GetString( reader.GetString( 5 ) );
-						sortition.Closed = reader.GetValue( 9 ) == DBNull.Value ? (DateTime?)null : reader.GetDateTime( 9 );
+						sortition.Closed = reader.GetValue( 9 ) == DBNull.Value ? null : reader.GetDateTime( 9 );
 						// The groups are in the combined draw's categories, as the screen shows them.
 						sortition.AgeCategory = combinedSortition.AgeCategory;
 						sortition.WeightCategory = combinedSortition.WeightCategory;
@@ -1070,7 +1070,7 @@ namespace VelneTra.Server
 							orderedFights.Add( new Tuple<Int32, Int32, Fight>( roundId, roundSequence, fight ) );
 						}
 						
-						CreateSortitionRounds( sortition as ISortition, orderedFights );
+						CreateSortitionRounds( sortition, orderedFights );
 					}
 				}
 				//special case for test case when there are no rounds
@@ -1642,13 +1642,13 @@ namespace VelneTra.Server
 					fightParameterset.Add( new Tuple<string, object>( "SortitionId", sortId ) );
 					fightParameterset.Add( new Tuple<string, object>( "SortitionRoundId", sortitionRoundId ) );
 					fightParameterset.Add( new Tuple<string, object>( "Sequence", fight.Sequence ) );
-					fightParameterset.Add( new Tuple<string, object>( "Racer1Id", fight.Racer1 == null ? null : (Object)fight.Racer1.Id ) );
-					fightParameterset.Add( new Tuple<string, object>( "Racer2Id", fight.Racer2 == null ? null : (Object)fight.Racer2.Id ) );
+					fightParameterset.Add( new Tuple<string, object>( "Racer1Id", fight.Racer1 == null ? null : fight.Racer1.Id) );
+					fightParameterset.Add( new Tuple<string, object>( "Racer2Id", fight.Racer2 == null ? null : fight.Racer2.Id) );
 
 					SingleEliminationFight seFight = fight as SingleEliminationFight;
-					fightParameterset.Add( new Tuple<string, object>( "NextFightId", seFight.DescendantFight == null ? null : (Object)seFight.DescendantFight.Id ) );
-					fightParameterset.Add( new Tuple<string, object>( "PreviousFight1Id", seFight.AncestorFight == null ? null : (Object)seFight.AncestorFight.Item1.Id ) );
-					fightParameterset.Add( new Tuple<string, object>( "PreviousFight2Id", seFight.AncestorFight == null ? null : ( seFight.AncestorFight.Item2 == null ? null : (Object)seFight.AncestorFight.Item2.Id ) ) );
+					fightParameterset.Add( new Tuple<string, object>( "NextFightId", seFight.DescendantFight == null ? null : seFight.DescendantFight.Id) );
+					fightParameterset.Add( new Tuple<string, object>( "PreviousFight1Id", seFight.AncestorFight == null ? null : seFight.AncestorFight.Item1.Id) );
+					fightParameterset.Add( new Tuple<string, object>( "PreviousFight2Id", seFight.AncestorFight == null ? null : ( seFight.AncestorFight.Item2 == null ? null : seFight.AncestorFight.Item2.Id) ) );
 					batchParams.Add( fightParameterset );
 				}
 				// Each list becomes one SortitionFight row; the tuple names must match its
@@ -1698,15 +1698,15 @@ namespace VelneTra.Server
 					fightParameterset.Add( new Tuple<string, object>( "SortitionId", sortId ) );
 					fightParameterset.Add( new Tuple<string, object>( "SortitionRoundId", sortitionRoundId ) );
 					fightParameterset.Add( new Tuple<string, object>( "Sequence", fight.Sequence ) );
-					fightParameterset.Add( new Tuple<string, object>( "Racer1Id", fight.Racer1 == null ? null : (Object)fight.Racer1.Id ) );
-					fightParameterset.Add( new Tuple<string, object>( "Racer2Id", fight.Racer2 == null ? null : (Object)fight.Racer2.Id ) );
+					fightParameterset.Add( new Tuple<string, object>( "Racer1Id", fight.Racer1 == null ? null : fight.Racer1.Id) );
+					fightParameterset.Add( new Tuple<string, object>( "Racer2Id", fight.Racer2 == null ? null : fight.Racer2.Id) );
 
 					if( insertSeHierarchy )
 					{
 						SingleEliminationFight seFight = fight as SingleEliminationFight;
-						fightParameterset.Add( new Tuple<string, object>( "NextFightId", seFight.DescendantFight == null ? null : (Object)seFight.DescendantFight.Id ) );
-						fightParameterset.Add( new Tuple<string, object>( "PreviousFight1Id", seFight.AncestorFight == null ? null : (Object)seFight.AncestorFight.Item1.Id ) );
-						fightParameterset.Add( new Tuple<string, object>( "PreviousFight2Id", seFight.AncestorFight == null ? null : ( seFight.AncestorFight.Item2 == null ? null : (Object)seFight.AncestorFight.Item2.Id ) ) );
+						fightParameterset.Add( new Tuple<string, object>( "NextFightId", seFight.DescendantFight == null ? null : seFight.DescendantFight.Id) );
+						fightParameterset.Add( new Tuple<string, object>( "PreviousFight1Id", seFight.AncestorFight == null ? null : seFight.AncestorFight.Item1.Id) );
+						fightParameterset.Add( new Tuple<string, object>( "PreviousFight2Id", seFight.AncestorFight == null ? null : ( seFight.AncestorFight.Item2 == null ? null : seFight.AncestorFight.Item2.Id) ) );
 					}
 
 					// Results are written on the fight row itself, so fights inserted again by
@@ -1747,11 +1747,11 @@ namespace VelneTra.Server
 					SqlCeParameter fightIdParameter =
 							new SqlCeParameter( "@FightId", SqlDbType.Int ) { Value = fight.Id };
 					SqlCeParameter nextFightIdParameter =
-							new SqlCeParameter( "@NextFightId", SqlDbType.Int ) { Value = seFight.DescendantFight == null ? null : (Object)seFight.DescendantFight.Id };
+							new SqlCeParameter( "@NextFightId", SqlDbType.Int ) { Value = seFight.DescendantFight == null ? null : seFight.DescendantFight.Id };
 					SqlCeParameter prevFight1IdParameter =
-							new SqlCeParameter( "@PreviousFight1Id", SqlDbType.Int ) { Value = seFight.AncestorFight == null ? null : (Object)seFight.AncestorFight.Item1.Id };
+							new SqlCeParameter( "@PreviousFight1Id", SqlDbType.Int ) { Value = seFight.AncestorFight == null ? null : seFight.AncestorFight.Item1.Id };
 					SqlCeParameter prevFight2IdParameter =
-							new SqlCeParameter( "@PreviousFight2Id", SqlDbType.Int ) { Value = seFight.AncestorFight == null ? null : ( seFight.AncestorFight.Item2 == null ? null : (Object)seFight.AncestorFight.Item2.Id ) };
+							new SqlCeParameter( "@PreviousFight2Id", SqlDbType.Int ) { Value = seFight.AncestorFight == null ? null : ( seFight.AncestorFight.Item2 == null ? null : seFight.AncestorFight.Item2.Id) };
 					SqlCeParameter[] paramArray = new SqlCeParameter[] { fightIdParameter, nextFightIdParameter, prevFight1IdParameter, prevFight2IdParameter };
 
 					SqlCeHelper.ExecuteNonQuery( CONNECTION_STRING, CommandType.Text, SqlQueries.UpdateSeFightHierarchy, paramArray );
@@ -1775,15 +1775,15 @@ namespace VelneTra.Server
 				SqlCeParameter sequenceParameter =
 					new SqlCeParameter( "@Sequence", SqlDbType.Int ) { Value = fight.Sequence };
 				SqlCeParameter racer1Parameter =
-					new SqlCeParameter( "@Racer1Id", SqlDbType.Int ) { Value = fight.Racer1 == null ? null : (Object)fight.Racer1.Id };
+					new SqlCeParameter( "@Racer1Id", SqlDbType.Int ) { Value = fight.Racer1 == null ? null : fight.Racer1.Id };
 				SqlCeParameter racer2Parameter =
-					new SqlCeParameter( "@Racer2Id", SqlDbType.Int ) { Value = fight.Racer2 == null ? null : (Object)fight.Racer2.Id };
+					new SqlCeParameter( "@Racer2Id", SqlDbType.Int ) { Value = fight.Racer2 == null ? null : fight.Racer2.Id };
 				SqlCeParameter nextFightIdParameter =
-					new SqlCeParameter( "@NextFightId", SqlDbType.Int ) { Value = fight.DescendantFight == null ? null : (Object)fight.DescendantFight.Id };
+					new SqlCeParameter( "@NextFightId", SqlDbType.Int ) { Value = fight.DescendantFight == null ? null : fight.DescendantFight.Id };
 				SqlCeParameter prevFight1IdParameter =
-					new SqlCeParameter( "@PreviousFight1Id", SqlDbType.Int ) { Value = fight.AncestorFight == null ? null : (Object)fight.AncestorFight.Item1.Id };
+					new SqlCeParameter( "@PreviousFight1Id", SqlDbType.Int ) { Value = fight.AncestorFight == null ? null : fight.AncestorFight.Item1.Id };
 				SqlCeParameter prevFight2IdParameter =
-					new SqlCeParameter( "@PreviousFight2Id", SqlDbType.Int ) { Value = fight.AncestorFight == null ? null : ( fight.AncestorFight.Item2 == null ? null : (Object)fight.AncestorFight.Item2.Id ) };
+					new SqlCeParameter( "@PreviousFight2Id", SqlDbType.Int ) { Value = fight.AncestorFight == null ? null : ( fight.AncestorFight.Item2 == null ? null : fight.AncestorFight.Item2.Id) };
 				SqlCeParameter[] paramArray = new SqlCeParameter[]
 					{
 						sortIdParameter, sortRoundIdParameter, sequenceParameter, racer1Parameter, 
