@@ -49,13 +49,13 @@ namespace VelneTra.Reporting.Pdf
 		/// </summary>
 		public Document Export(string name, Document doc, ref FileStream outputStream, ref PdfWriter pdfWriter)
 		{
-			string csvFilePath = Path.Combine(path, name + ".pdf");
+			string pdfFilePath = Path.Combine(path, name + ".pdf");
 			try
 			{
 				// The stream is created only when the caller passes none. The ref parameter hands
 				// it back so later calls reuse the same file.
 				if (outputStream == null)
-					outputStream = new FileStream(csvFilePath, FileMode.Create);
+					outputStream = new FileStream(pdfFilePath, FileMode.Create);
 				bool createdNew = false;
 				if (doc == null)
 				{
@@ -86,7 +86,7 @@ namespace VelneTra.Reporting.Pdf
 			}
 			catch (IOException)
 			{
-				var message = string.Format(AppLocalizationManager.GetString("PrintedFileAlreadyOpen"), csvFilePath);
+				var message = string.Format(AppLocalizationManager.GetString("PrintedFileAlreadyOpen"), pdfFilePath);
 				MessageBox.Show(message);
 				return null;
 			}

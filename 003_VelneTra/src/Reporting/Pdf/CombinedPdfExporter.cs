@@ -43,15 +43,15 @@ namespace VelneTra.Reporting.Pdf
 		{
 			string name = (sortitionInfo.Sortition.Event == null ? string.Empty : sortitionInfo.Sortition.Event.Name) + "_" + sortitionInfo.LongDescription;
 			// Colons are removed because Windows file names cannot contain them.
-			string csvFilePath = Path.Combine(path, name.Replace(":", "") + ".pdf");
+			string pdfFilePath = Path.Combine(path, name.Replace(":", "") + ".pdf");
 			// FileMode.Create overwrites an existing file with the same name.
-			FileStream logStream = new FileStream(csvFilePath, FileMode.Create);
+			FileStream pdfStream = new FileStream(pdfFilePath, FileMode.Create);
 			Document doc = null;
 			try
 			{
 				doc = new Document(PageSize.A4.Rotate());
 				doc.SetMargins(10, 10, 100, 10);
-				PdfWriter writer = PdfWriter.GetInstance(doc, logStream);
+				PdfWriter writer = PdfWriter.GetInstance(doc, pdfStream);
 				doc.Open();
 
 				//Export results of each round robin
@@ -94,7 +94,7 @@ namespace VelneTra.Reporting.Pdf
 				// Closing the document also finishes the writer and the file.
 				doc.Close();
 			}
-			return new ReportResult(true, "Bylo vytvořeno pdf: " + csvFilePath, csvFilePath);
+			return new ReportResult(true, "Bylo vytvořeno pdf: " + pdfFilePath, pdfFilePath);
 		}
 
 		/// <summary>
@@ -103,12 +103,12 @@ namespace VelneTra.Reporting.Pdf
 		/// </summary>
 		public Document Export(string name, Document doc, ref FileStream outputStream, ref PdfWriter pdfWriter)
 		{
-			string csvFilePath = Path.Combine(path, name + ".pdf");
+			string pdfFilePath = Path.Combine(path, name + ".pdf");
 			try
 			{
 				if (doc == null)
 				{
-					outputStream = new FileStream(csvFilePath, FileMode.Create);
+					outputStream = new FileStream(pdfFilePath, FileMode.Create);
 					doc = new Document(PageSize.A4.Rotate());
 					doc.SetMargins(10, 10, 100, 10);
 					pdfWriter = PdfWriter.GetInstance(doc, outputStream);
