@@ -206,7 +206,7 @@ namespace VelneTra
                           ageCategoryDto.WeightCategories.Where(i => i.CalendarId == calendarId || i.CalendarId == 0).ToList();
 
                         if (assignableWeights.Count > 0
-                            && this.registeredUserDetail.selectionPanelWeightCategories.SelectedValue == -1)
+                            && this.registeredUserDetail.selectionPanelWeightCategories.SelectedValue == NOT_SELECTED)
                         {
                             MessageBox.Show("Je nutné zadat věkovou i váhovou kategorii", AppLocalizationManager.GetString("Error"), MessageBoxButton.OK, MessageBoxImage.Error);
                             return;

@@ -210,11 +210,11 @@ namespace VelneTra.Controls
             AgeCategoryDto selectedAgeCategoryDto = (AgeCategoryDto)this.selectionPanelAgeCategories.SelectedItem;
             logger.Info($"SaveUserDta, curentuser null: {currentUser == null}");
             // -1 and an empty name stand for "no category"; IsValid tests for -1.
-            currentUser.EventAgeCategoryId = ((selectedAgeCategoryDto == null) ? (-1) : selectedAgeCategoryDto.Id);
+            currentUser.EventAgeCategoryId = ((selectedAgeCategoryDto == null) ? NOT_SELECTED : selectedAgeCategoryDto.Id);
             currentUser.EventAgeCategory = ((selectedAgeCategoryDto == null) ? (string.Empty) : (selectedAgeCategoryDto.Name));
             
             WeightCategoryDto selectedWeightCategoryDto = (WeightCategoryDto)this.selectionPanelWeightCategories.SelectedItem;
-            currentUser.EventWeightCategoryId = (selectedWeightCategoryDto == null) ? (-1) : (selectedWeightCategoryDto.Id);
+            currentUser.EventWeightCategoryId = (selectedWeightCategoryDto == null) ? NOT_SELECTED : (selectedWeightCategoryDto.Id);
             currentUser.EventWeightCategory = (selectedWeightCategoryDto == null) ? (String.Empty) : (selectedWeightCategoryDto.Name);
             double weight = 0d;
             // An unparsable weight keeps the previous value; in manual mode that is the default of
@@ -400,7 +400,7 @@ namespace VelneTra.Controls
                 messages.Add(AppLocalizationManager.GetString("DateOfBirthMustBeFilled"));
                 result = false;
             }
-            if (currentUser.EventAgeCategoryId == -1)
+            if (currentUser.EventAgeCategoryId == NOT_SELECTED)
             {
                 messages.Add(AppLocalizationManager.GetString("AgeCategoryMustBeFilled"));
                 result = false;
@@ -410,7 +410,7 @@ namespace VelneTra.Controls
             AgeCategoryDto selectedAgeCategory = appContext.EvidenceFacade.GetAgeCategories().Where(c => c.Id == currentUser.EventAgeCategoryId).FirstOrDefault();
             // Counts only the weight classes filtered for the current event, as in
             // FillWeightCategories.
-            if (selectedAgeCategory != null && selectedAgeCategory.WeightCategories.Any(i => i.CalendarId == appContext.CurrentEventId.Value || i.CalendarId == 0) && currentUser.EventWeightCategoryId == -1)
+            if (selectedAgeCategory != null && selectedAgeCategory.WeightCategories.Any(i => i.CalendarId == appContext.CurrentEventId.Value || i.CalendarId == 0) && currentUser.EventWeightCategoryId == NOT_SELECTED)
             {
                 messages.Add(AppLocalizationManager.GetString("WeightCategoryMustBeFilled"));
                 result = false;
