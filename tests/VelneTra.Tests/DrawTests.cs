@@ -373,6 +373,17 @@ namespace VelneTra.Tests
         }
 
         [Fact]
+        public void SingleElimination_EightSeedsInEightPlaces_MeetTheirMirrorSeedInRoundOne()
+        {
+            var racers = Racers(8);
+            for (int seed = 1; seed <= 8; seed++)
+                racers[seed - 1].SortitionNumber = seed;
+            var draw = (SingleEliminationSortition)Factory().CreateSortitionByType(racers, SortitionType.SingleElimination, new Dictionary<string, object>());
+
+            Assert.All(draw.Rounds[0].Fights, f => Assert.Equal(9, f.Racer1.SortitionNumber + f.Racer2.SortitionNumber));
+        }
+
+        [Fact]
         public void SingleElimination_NotSeededClubmatesAreKeptApartInRoundOne()
         {
             for (int attempt = 0; attempt < 10; attempt++)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
 {
     /// <summary>
-    /// Seeding table for 8 entrants. Each of keys 1 to 4 holds the two positions of one first-round
+    /// Seeding table for 8 entrants. Each of keys 1 to 8 holds the two positions of one first-round
     /// fight.
     /// </summary>
     internal static class SingleEliminationMapper8
@@ -17,6 +17,12 @@ namespace ZaldaRel.Sortition.Implementation.SingleElimination.Mappers
             list.Add(2, new List<int>() { 3, 7 });
             list.Add(3, new List<int>() { 2, 6 });
             list.Add(4, new List<int>() { 4, 8 });
+
+            // Keys 5 to 8 mirror keys 4 to 1, so seed 5 meets seed 4 and seed 8 meets seed 1.
+            list.Add(5, new List<int>() { 8, 4 });
+            list.Add(6, new List<int>() { 6, 2 });
+            list.Add(7, new List<int>() { 7, 3 });
+            list.Add(8, new List<int>() { 5, 1 });
 
             return list;
         }
