@@ -206,7 +206,7 @@ namespace VelneTra.Tests
         }
 
         [Fact]
-        public void Combined_PlayedToTheEndAfterReload_KeepsOneRowPerGroupAndEveryClose()
+        public void Combined_PlayedToTheEndAfterReload_KeepsOneRowPerGroupAndFinalAndEveryClose()
         {
             var info = Category(8);
             int groupRows = (int)SqlCeHelper.ExecuteScalar(Database.ConnectionString, CommandType.Text, "SELECT COUNT(*) FROM Sortition WHERE Type = 'COMRR'", null);
@@ -225,6 +225,8 @@ namespace VelneTra.Tests
             var loaded = (CombinedSortition)Load(info);
             Assert.Equal(2, (int)SqlCeHelper.ExecuteScalar(Database.ConnectionString, CommandType.Text,
                 "SELECT COUNT(*) FROM Sortition WHERE Type = 'COMRR'", null) - groupRows);
+            Assert.Equal(1, (int)SqlCeHelper.ExecuteScalar(Database.ConnectionString, CommandType.Text,
+                "SELECT COUNT(*) FROM Sortition WHERE Type <> 'COMRR' AND ParentId = @Id", new System.Data.SqlServerCe.SqlCeParameter("@Id", SqlDbType.Int) { Value = draw.Id }));
             Assert.All(loaded.QualificationSortitions.Values, g => Assert.NotNull(g.Closed));
             Assert.Equal(SortitionStatusEnum.Finshed, loaded.QualificationSortitions["A"].Status);
         }

@@ -1456,7 +1456,7 @@ namespace VelneTra.Server
 		/// <summary>
 		/// Keeps the existing draw id. The parent's fights and rounds are removed, the parent row
 		/// is updated, qualification draws not yet stored are inserted (stored ones keep their
-		/// rows, results and close), and the final is inserted as a new row with a new id. The
+		/// rows, results and close), and the final's old row is replaced by a new one. The
 		/// children must already carry ParentSortitionId, as set by LoadCombinedSortition or
 		/// InsertCombinedSortition, because it is not assigned here.
 		/// </summary>
@@ -1520,6 +1520,8 @@ namespace VelneTra.Server
 						InsertCombinedRoundRobinSortition( sortition );
 				}
 
+				if( combinedSortition.FinalSortition.Id != 0 )
+					DeleteSortition( combinedSortition.FinalSortition.Id );
 				InsertCombinedSESortition( combinedSortition.FinalSortition );
 			}
 
