@@ -215,6 +215,7 @@ namespace VelneTra
                         try
                         {
                             appContext.EvidenceFacade.SaveUser(appContext.CurrentEvent.Id, userDto);
+                            this.registeredUserDetail.DeleteSortition(userDto);
                             // A new instance replaces this view, so the next competitor starts
                             // from a fresh form.
                             this.MainWindow.LoadContent(

@@ -45,9 +45,8 @@ namespace VelneTra.Controls
 
         public UserDto User
         {
-            // Reading User writes the form back into the user and then deletes the draws for the
-            // chosen event, age and weight categories. Every read repeats both, so IsValid,
-            // CheckAgeCategory and CheckUserDuplicity each trigger them again.
+            // Reading User writes the form back into the user. Every read repeats it, so IsValid,
+            // CheckAgeCategory and CheckUserDuplicity each trigger it again.
             get 
             {
                 SaveUserData();
@@ -224,12 +223,13 @@ namespace VelneTra.Controls
                 currentUser.Weight = weight;
             }
             logger.Info("Leaving SaveUserDta");
-
-            // Runs even when the ids are -1, which are passed to the facade unchanged.
-            DeleteSortition(currentUser);
         }
 
-        private void DeleteSortition(UserDto userDto)
+        /// <summary>
+        /// Deletes the draws of the user's event, age and weight categories; called once the
+        /// registration is stored.
+        /// </summary>
+        public void DeleteSortition(UserDto userDto)
         {
             int evcalendarId = AppContext.GetInstance().CurrentEvent.Id;
             int ageId = userDto.EventAgeCategoryId;
