@@ -147,6 +147,7 @@ namespace VelneTra.Controls
         protected void InitializeSpider()
         {
             items.Clear();
+            canvasSpider.Children.Clear();
 
             canvasSpider.Margin = new Thickness(CANVAS_BORDER * zoom);
 
