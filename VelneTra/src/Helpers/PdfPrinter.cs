@@ -79,7 +79,7 @@ namespace VelneTra.Helpers
         public static void PrintDiploma(byte[] diploma, DiplomaDataDto data)
         {   
             var app = new Microsoft.Office.Interop.Word.Application();
-            var doc = new Microsoft.Office.Interop.Word.Document();
+            Microsoft.Office.Interop.Word.Document doc = null;
             var path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             // CreateFileName already returns a rooted path, and Path.Combine returns a rooted
             // second argument unchanged.
@@ -139,6 +139,13 @@ namespace VelneTra.Helpers
                 app.Quit(unknown, unknown, unknown);
                 File.Delete(Path.GetTempPath() + "diplom.docx");
             }
+            catch
+            {
+                // A failed fill or save still closes the document and Word, without saving.
+                if (doc != null) doc.Close(false, Type.Missing, Type.Missing);
+                app.Quit(false, Type.Missing, Type.Missing);
+                throw;
+            }
             finally
             {
                 // Runs even when filling or saving throws. The COM references are released and a
@@ -187,7 +194,7 @@ namespace VelneTra.Helpers
                 {
                     var weightCategory = data.PrintResultAgeCategories[i].PrintResultWeightCategories[j];
                     var winners = weightCategory.Winners;
-                    for (int k = 0; k < winners.Count; k++)
+                    for (int k = 0; winners != null && k < winners.Count; k++)
                     {
                         var user = winners[k].Racer;
                         var clubname = user.Club;
@@ -377,7 +384,7 @@ namespace VelneTra.Helpers
             decimal lastPoints = 1000000;
             for (int i = 0; i < nrows; i++)
             {
-                if (winners.Count == i) { break; }
+                if (winners == null || winners.Count == i) { break; }
                 if (winners[i].Points < lastPoints)
                     standing++;
                 lastPoints = winners[i].Points;
