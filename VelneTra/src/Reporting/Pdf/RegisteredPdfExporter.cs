@@ -69,7 +69,10 @@ namespace VelneTra.Reporting.Pdf
                 // The writer must be attached before doc.Open(), or the document's content never
                 // reaches the stream.
                 if (pdfWriter == null)
+                {
                     pdfWriter = PdfWriter.GetInstance(doc, outputStream);
+                    pdfWriter.PageEvent = new HeaderPageEvent(this);
+                }
                 // A document passed in is taken as already open; only one created here is opened.
                 if (newDocument)
                     doc.Open();
@@ -91,10 +94,28 @@ namespace VelneTra.Reporting.Pdf
 
         private void Export(Document doc, PdfWriter writer)
         {
-            // The header and image are drawn at absolute positions; the table then flows below the
-            // top margin.
-            this.PrintHeader(doc, writer);
+            // The table flows below the top margin; HeaderPageEvent draws the header and image at
+            // absolute positions as each page ends.
             this.PrintTable(doc);
+        }
+
+        /// <summary>
+        /// Prints the header, print stamp and image on every page, so a list that runs over
+        /// several pages has them on each.
+        /// </summary>
+        private class HeaderPageEvent : PdfPageEventHelper
+        {
+            private readonly RegisteredPdfExporter exporter;
+
+            public HeaderPageEvent(RegisteredPdfExporter exporter)
+            {
+                this.exporter = exporter;
+            }
+
+            public override void OnEndPage(PdfWriter writer, Document document)
+            {
+                exporter.PrintHeader(document, writer);
+            }
         }
 
         private void PrintTable(Document doc)
