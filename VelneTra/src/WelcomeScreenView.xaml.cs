@@ -28,12 +28,12 @@ namespace VelneTra
         {
             ObservableCollection<SynchronizationInfoDto> infos = appContext.EvidenceFacade.GetSynchronizationInfos();
 
-            // When the facade returns null, the label keeps its previous text and the grid is
-            // cleared.
-            if (infos != null)
+            // Without history the label keeps its previous text, and a null list clears the grid.
+            // The newest synchronization comes first.
+            if (infos != null && infos.Count > 0)
             {
                 PART_LastSynchronizationDate.Text = string.Format(AppLocalizationManager.GetString("LastDataSynchronization"),
-                             System.DateTime.Now);
+                             infos[0].StartDate);
             }
 
             PART_History.ItemsSource = infos;
