@@ -750,6 +750,8 @@ namespace VelneTra
 										// the combined variants are expanded.
 										CreateAndSaveSortition(sortitionToCreate, possible[0]);
 									}
+									// Creating a draw shows it, so the selected category's draw is shown again.
+									SetCurrentSortition();
 									
 									//kategorie,ktere nebylo mozne vygenerovat
 									if(notCreatedSortitions.Count > 0)
